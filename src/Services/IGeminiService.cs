@@ -1,0 +1,6 @@
+namespace AIAgentServer.Services;
+
+public interface IGeminiService
+{
+    Task<string> AnalyzeAsync(string systemPrompt, CancellationToken cancellationToken = default);
+}

@@ -1,0 +1,6 @@
+namespace AIAgentServer.Services;
+
+public interface IOpenAIService
+{
+    Task<string> AnalyzeAsync(string systemPrompt, CancellationToken cancellationToken = default);
+}

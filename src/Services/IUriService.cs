@@ -1,0 +1,9 @@
+using AIAgentServer.Helpers.Filters;
+
+
+namespace AIAgentServer.Services;
+
+public interface IUriService
+{
+    public Uri GetPageUri(PaginationFilter filter, string route);
+}
