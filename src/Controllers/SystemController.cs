@@ -61,7 +61,10 @@ namespace AIAgentServer.Controllers
             var response = new AuthResponseDto();
 
             // 개인로그인 처리
-            _systemService.AdminLogin(model);
+            if (!_systemService.AdminLogin(model))
+            {
+                throw new UnAuthorizationException("관리자 패스워드가 올바르지 않습니다.");
+            }
             response.UserGroup = "관리자";
             response.Email = "admin";
             response.IsAuthSuccessful = true;
@@ -96,6 +99,18 @@ namespace AIAgentServer.Controllers
 
             HttpContext.Items["projectName"] = projectName;
             await _systemService.SaveAlertStatusAsync(id);
+            return NoContent();
+        }
+
+        [HttpGet("realtime-summary")]
+        [SwaggerOperation(Summary = "실시간 모니터링 요약 전송", Description = "실시간 모니터링 요약 전송")]
+        public async Task<IActionResult> SendRealTimeMonitoringSummary(string type, string period, string userName, string projectName = "garvilio")
+        {
+            HttpContext.Items["projectName"] = projectName;
+            await ServerSummaryChartHub.GetRealTimeMonitoringSummaryAsync(_hub,
+                _systemService.GetRealTimeWhatApServerUsageSummaryAll(),
+                _systemService.GetRealTimeWhatapApmMonitoringListAll(),
+                _systemService.GetAlertSummaryAll(type, period, userName));
             return NoContent();
         }
 

@@ -44,7 +44,7 @@ public class UtilsController : ControllerBase
         _geminiSetting = geminiSetting.Value;
         _logger = logger;
         _ollamaClient = ollamaClient;
-        _chatModel = configuration["Ollama:ModelId"] ?? "llama3.1:latest";
+        _chatModel = configuration["Ollama:ChatModel"] ?? "llama3.1:latest";
         _generativeModelService = generativeModelService;
         _emailService = emailService;
     }
@@ -69,7 +69,7 @@ public class UtilsController : ControllerBase
                 throw new BadRequestException("첨부 파일 이름이 올바르지 않습니다.");
             }
 
-            await _fileService.SaveFileAsync(formFile, "attachment");
+            await _fileService.SaveFileAsync(formFile, string.Empty);
             attachmentPath = candidatePath;
         }
 

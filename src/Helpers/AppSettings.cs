@@ -10,6 +10,8 @@ public class AppSettings {
     public string SupportEmail { get; set; }
     public string EmailFrom { get; set; } 
     public string EmailPassword { get; set; }
+    public string SmtpHost { get; set; } = "smtp.gmail.com";
+    public string SmtpPort { get; set; } = "587";
     /// <summary>
     /// Secret and credential values are carried here alongside ordinary options.
     /// </summary>

@@ -9,7 +9,7 @@ using System.Data;
 using System.Data.Common;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using Util;
+using static AIAgentServer.Helpers.Util;
 namespace AIAgentServer.Helpers
 {
     /// <summary>
@@ -217,11 +217,11 @@ namespace AIAgentServer.Helpers
                 // project branch.
                 if (dbName == "metrictrend") {
                     // This has no IF NOT EXISTS, so calling this branch twice fails here.
-                    command.CommandText = "CREATE TABLE `METRIC_TREND` (`ID` INT NOT NULL AUTO_INCREMENT," +
-                        "`UUID` VARCHAR(100) DEFAULT NULL,`REQUEST` MEDIUMTEXT DEFAULT NULL,`RESULT` MEDIUMTEXT DEFAULT NULL,`CREATED_DATE` datetime NOT NULL," +
+                    command.CommandText = "CREATE TABLE `APIRUN_METRIC_TREND` (`ID` INT NOT NULL AUTO_INCREMENT," +
+                        "`UUID` VARCHAR(100) DEFAULT NULL,`PJT_NAME` VARCHAR(500) DEFAULT NULL,`REQUEST` MEDIUMTEXT DEFAULT NULL,`RESULT` MEDIUMTEXT DEFAULT NULL,`CREATED_DATE` datetime NOT NULL," +
                         "PRIMARY KEY (`ID`),KEY `UUID_IDX` (`UUID`) USING BTREE) ENGINE =INNODB AUTO_INCREMENT=1 ";
 
-                    await command.ExecuteNonQueryAsync(); //create METRIC_TREND
+                    await command.ExecuteNonQueryAsync(); //create APIRUN_METRIC_TREND
 
                     command.CommandText = "CREATE TABLE `ALERT` (  `ALERT_ID` int NOT NULL AUTO_INCREMENT,  `USERNAME` varchar(45) NOT NULL," +
                         "  `LEVEL` varchar(45) NOT NULL,  `ENTITY_TYPE` varchar(100) NOT NULL,  `ENTITY_KEY` varchar(45) NOT NULL,  `DESCRIPTION` varchar(200) NOT NULL," +
@@ -230,22 +230,22 @@ namespace AIAgentServer.Helpers
                     await command.ExecuteNonQueryAsync(); //create ALERT
 
                     command.CommandText = @"CREATE TABLE EXCEPTION_GUIDES (
-                                            ID CHAR(36) PRIMARY KEY DEFAULT (UUID()),
-                                            EXCEPTION_TYPE VARCHAR(255) NOT NULL,
-                                            EXCEPTION_MESSAGE TEXT,
-                                            SERVICE_NAME VARCHAR(255),
-                                            STACK_TRACE TEXT,
-                                            ROOT_CAUSE TEXT NOT NULL,
-                                            SOLUTION TEXT NOT NULL,
-                                            PREVENTION_TIPS JSON,
-                                            SOURCE_CODE TEXT,
-                                            FILE_NAME VARCHAR(500),
-                                            LINE_NUMBER INT,
-                                            CREATED_AT TIMESTAMP DEFAULT CURRENT_TIMESTAMP,
-                                            UPDATED_AT TIMESTAMP NULL ON UPDATE CURRENT_TIMESTAMP,
-                                            VIEW_COUNT INT DEFAULT 0,
-                                            HELPFUL_COUNT INT DEFAULT 0,
-                                            RESULT MEDIUMTEXT DEFAULT NULL,
+                                            id CHAR(36) PRIMARY KEY DEFAULT (UUID()),
+                                            exception_type VARCHAR(255) NOT NULL,
+                                            exception_message TEXT,
+                                            service_name VARCHAR(255),
+                                            stack_trace TEXT,
+                                            root_cause TEXT NOT NULL,
+                                            solution TEXT NOT NULL,
+                                            prevention_tips JSON,
+                                            source_code TEXT,
+                                            file_name VARCHAR(500),
+                                            line_number INT,
+                                            created_at TIMESTAMP DEFAULT CURRENT_TIMESTAMP,
+                                            updated_at TIMESTAMP NULL ON UPDATE CURRENT_TIMESTAMP,
+                                            view_count INT DEFAULT 0,
+                                            helpful_count INT DEFAULT 0,
+                                            result MEDIUMTEXT DEFAULT NULL,
                                             INDEX IDX_EXCEPTION_TYPE (EXCEPTION_TYPE),
                                             INDEX IDX_SERVICE_NAME (SERVICE_NAME),
                                             FULLTEXT INDEX IDX_FTS (EXCEPTION_TYPE, EXCEPTION_MESSAGE, ROOT_CAUSE)
@@ -839,7 +839,7 @@ namespace AIAgentServer.Helpers
 
                     // The hash is computed once and reused for both seed users, so they share the
                     // same initial password. The 2b revision is requested explicitly.
-                    string password = BCrypt.Net.BCrypt.HashPassword("1234", BCrypt.Net.SaltRevision.Revision2B);
+                    string password = BCrypt.Net.BCrypt.HashPassword("1234", BCrypt.Net.BCrypt.GenerateSalt(11, 'b'));
                     // The hash is concatenated into the SQL text. A BCrypt hash contains no single
                     // quote, so the literal stays intact.
                     command.CommandText = "INSERT INTO APIRUN_USER(TEAM, FIRST_NAME, LAST_NAME, PASSWORD, EMAIL, ACTIVE, USER_GROUP,CREATED_DATE) VALUES('관리자', '길동', '홍', '" + password + "', 'admin@mail.example', 'Y', '관리자',now())";

@@ -9,7 +9,6 @@ using AIAgentServer.Models;
 using AIAgentServer.Helpers;
 using AIAgentServer.Helpers.Filters;
 using Mscc.GenerativeAI;
-using AIAgentServer.Models.ClaudeDesktopDTO;
 using AIAgentServer.Models.MetricTrendDTO;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
@@ -67,7 +66,7 @@ namespace AIAgentServer.Repositories
             {
 
                 List<string> tempProjectList = Util.ExtractAllProjectNames(summaryJson);
-                Integration.ProjectList whatapProjectData;
+                Helpers.Integration.ProjectList whatapProjectData;
                 
 
                 _memoryCache.TryGetValue("WhatapProjectInfoList", out whatapProjectData);
@@ -182,7 +181,7 @@ namespace AIAgentServer.Repositories
                 int pgStart = (filter.PageNumber - 1) * filter.PageSize;
                 // Rows are sorted newest first inside the subquery, and the outer LIMIT and OFFSET
                 // cut the page from that order.
-                string statement = "SELECT R1.*  FROM( SELECT A.UUID As id,A.result,A.CREATED_DATE FROM METRIC_TREND A  WHERE 1 = 1 ORDER BY CREATED_DATE DESC) R1 LIMIT " + pgNum + " OFFSET " + pgStart;
+                string statement = "SELECT R1.*  FROM( SELECT A.UUID As id,A.result,A.CREATED_DATE FROM APIRUN_METRIC_TREND A  WHERE 1 = 1 ORDER BY CREATED_DATE DESC) R1 LIMIT " + pgNum + " OFFSET " + pgStart;
 
                 _logger.LogInformation("GetAllAsync statement : " + statement);
 
@@ -267,7 +266,7 @@ namespace AIAgentServer.Repositories
             {
                 // This counts every row in the table, so it gives the total behind the paged
                 // listing, not the size of one page.
-                string statement = "SELECT IFNULL(COUNT(*),0) As count  FROM METRIC_TREND A WHERE 1 = 1";
+                string statement = "SELECT IFNULL(COUNT(*),0) As count  FROM APIRUN_METRIC_TREND A WHERE 1 = 1";
 
                 _logger.LogInformation("CountAsync statement : " + statement);
 

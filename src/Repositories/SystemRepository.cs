@@ -2,7 +2,7 @@ using AIAgentServer.Helpers;
 using AIAgentServer.Helpers.Exceptions;
 using AIAgentServer.Helpers.Integration;
 using AIAgentServer.Helpers.Quartz;
-using AIAgentServer.Helpers.Util;
+using static AIAgentServer.Helpers.Util;
 using AIAgentServer.Model;
 using AIAgentServer.Models.SystemDTO;
 using Microsoft.Extensions.Caching.Memory;

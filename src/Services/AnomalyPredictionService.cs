@@ -26,12 +26,13 @@ namespace AIAgentServer.Services
         private readonly MultiMetricEwmaDetector _ewmaDetector = new MultiMetricEwmaDetector(
                                                                     alpha: 0.2f,
                                                                     k: 3.0f,
-                                                                    consecutive: 2,
-                                                                    thresholds: new Dictionary<string, float> { { "CPU", 50f }, { "RT", 500f } }
+                                                                    minConsecutive: 2,
+                                                                    metricMinThresholds: new Dictionary<string, float> { { "CPU", 50f }, { "RT", 500f } }
                                                                  );
         private string _slackEnabled;
         private string _slackToken;
         private string _slackChannel;
+        private string _slackUrl;
 
         public AnomalyPredictionService(IHubContext<AnormalyDetectionConsoleHub> hubContext, IServiceScopeFactory serviceScopeFactory, IConfiguration configuration, ILogger<AnomalyPredictionService> logger)
         {
@@ -41,6 +42,7 @@ namespace AIAgentServer.Services
             _slackEnabled = configuration.GetValue<string>("Slack:Enabled");
             _slackToken = configuration.GetValue<string>("Slack:Token");
             _slackChannel = configuration.GetValue<string>("Slack:Channel");
+            _slackUrl = configuration.GetValue<string>("Slack:Url");
         }
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
         {
@@ -54,6 +56,7 @@ namespace AIAgentServer.Services
                 {
                     using (var scope = serviceScopeFactory.CreateScope())
                     {
+                        scope.ServiceProvider.GetRequiredService<IMySqldbConnect>().ProjectName = "metrictrend";
                         var systemService = scope.ServiceProvider.GetRequiredService<ISystemService>();
 
                         // APM 을 이용한 WAS 사용량 예측
@@ -219,7 +222,7 @@ namespace AIAgentServer.Services
                         if (_slackEnabled == "Y")
                         {
                             // Slack 전송
-                            var client = new SlackNotifier(_slackToken);
+                            var client = new SlackNotifier(_slackToken, _slackUrl);
 
                             // Also fire-and-forget. Send failures are unobserved, and the loop
                             // continues regardless.

@@ -77,7 +77,7 @@ namespace AIAgentServer.Services
                         // cause failures that are then rethrown.
                         smtp.Timeout = 1000 * 1;
 
-                        await smtp.ConnectAsync("smtp.gmail.com", 587, MailKit.Security.SecureSocketOptions.StartTls, ct);
+                        await smtp.ConnectAsync(_appSettings.SmtpHost, int.Parse(_appSettings.SmtpPort), MailKit.Security.SecureSocketOptions.StartTls, ct);
                         await smtp.AuthenticateAsync(_appSettings.EmailFrom, _appSettings.EmailPassword, ct);
                         await smtp.SendAsync(email, ct);
                         await smtp.DisconnectAsync(true, ct);
@@ -135,7 +135,7 @@ namespace AIAgentServer.Services
                     {
                         smtp.Timeout = 1000 * 1;
 
-                        await smtp.ConnectAsync("smtp.gmail.com", 587, MailKit.Security.SecureSocketOptions.StartTls, ct);
+                        await smtp.ConnectAsync(_appSettings.SmtpHost, int.Parse(_appSettings.SmtpPort), MailKit.Security.SecureSocketOptions.StartTls, ct);
                         await smtp.AuthenticateAsync(_appSettings.EmailFrom, _appSettings.EmailPassword, ct);
                         await smtp.SendAsync(email, ct);
                         await smtp.DisconnectAsync(true, ct);

@@ -131,7 +131,7 @@ namespace AIAgentServer.Services
                     request.ExceptionType,
                     request.ExceptionMessage ?? "",
                     request.ServiceName ?? "",
-                    topK: 3);
+                    limit: 3);
 
                 // 5. 언어 감지
                 var language = DetectLanguage(request.FilePath, stackTraceInfo);

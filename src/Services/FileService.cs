@@ -1,4 +1,3 @@
-using AIAgentServer.Services.Interfaces;
 
 namespace AIAgentServer.Services
 {

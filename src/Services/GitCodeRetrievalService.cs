@@ -13,6 +13,7 @@ namespace AIAgentServer.Services
         private readonly IConfiguration _configuration;
         private readonly ILogger<GitCodeRetrievalService> _logger;
         private readonly Microsoft.Extensions.Caching.Memory.IMemoryCache _cache;
+        private readonly string _apiUrl;
 
         public GitCodeRetrievalService(HttpClient httpClient, IConfiguration configuration, ILogger<GitCodeRetrievalService> logger, Microsoft.Extensions.Caching.Memory.IMemoryCache cache)
         {
@@ -30,6 +31,7 @@ namespace AIAgentServer.Services
                 _httpClient.DefaultRequestHeaders.Add("User-Agent", "ExceptionAnalyzer");
             }
             _cache = cache;
+            _apiUrl = configuration["GitHub:ApiUrl"] ?? "https://api.github.com";
         }
 
         /// <summary>
@@ -41,7 +43,7 @@ namespace AIAgentServer.Services
             {
                 // With no branch given, the request uses "main".
                 branch ??= "main";
-                var url = $"https://api.github.com/repos/{owner}/{repo}/contents/{filePath}?ref={branch}";
+                var url = $"{_apiUrl}/repos/{owner}/{repo}/contents/{filePath}?ref={branch}";
 
                 // Any non-success status, including a missing file or rate limiting, is logged and
                 // turned into null rather than thrown.
@@ -161,7 +163,7 @@ namespace AIAgentServer.Services
                 // The whole query is escaped, so the spaces and colons in the qualifiers are
                 // encoded along with the user text.
                 var escapedQuery = Uri.EscapeDataString(q);
-                var url = $"https://api.github.com/search/code?q={escapedQuery}&per_page=10";
+                var url = $"{_apiUrl}/search/code?q={escapedQuery}&per_page=10";
 
                 var response = await _httpClient.GetAsync(url);
                 if (!response.IsSuccessStatusCode)
@@ -344,7 +346,7 @@ namespace AIAgentServer.Services
                 var normalizedPath = filePath.TrimStart('/').Replace('\\', '/');
 
                 // Construir la URL correcta de la API de GitHub
-                var contentsUrl = $"https://api.github.com/repos/{owner}/{repo}/contents/{normalizedPath}?ref={branch}";
+                var contentsUrl = $"{_apiUrl}/repos/{owner}/{repo}/contents/{normalizedPath}?ref={branch}";
 
                 _logger.LogInformation($"Fetching code from: {contentsUrl}");
 
@@ -431,7 +433,7 @@ namespace AIAgentServer.Services
                 var normalizedPath = filePath.TrimStart('/').Replace('\\', '/');
 
                 // Obtener el archivo completo
-                var contentsUrl = $"https://api.github.com/repos/{owner}/{repo}/contents/{normalizedPath}?ref={branch}";
+                var contentsUrl = $"{_apiUrl}/repos/{owner}/{repo}/contents/{normalizedPath}?ref={branch}";
                 var response = await _httpClient.GetAsync(contentsUrl);
 
                 if (!response.IsSuccessStatusCode)

@@ -74,10 +74,10 @@ namespace AIAgentServer.Services
             {
                 string exportDir = string.Empty;
                 exportDir = Path.Combine(_webHostEnvironment.ContentRootPath, "metric-trend");
+                Directory.CreateDirectory(exportDir);
 
-                // Directory.GetFiles throws DirectoryNotFoundException when the metric-trend
-                // folder does not exist. The "*.csv" pattern keeps the summary.json written below
-                // from being picked up as input on the next run.
+                // The "*.csv" pattern keeps the summary.json written below from being picked up as
+                // input on the next run.
                 var csvFiles = Directory.GetFiles(exportDir, "*.csv");
 
                 // The check only confirms that at least one CSV file exists. The summarizer then

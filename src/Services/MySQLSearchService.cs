@@ -196,10 +196,8 @@ namespace AIAgentServer.Services
                     _ => "created_at DESC"
                 };
 
-                // The offset is built from page size alone, so each call with a given page size
-                // skips the same number of rows; with PageSize 10 it skips 90 rows and returns up
-                // to 10.
-                var offset = (paginationFilter.PageSize - 1) * paginationFilter.PageSize;
+                // Page numbers start at 1: page 2 with PageSize 10 skips 10 rows.
+                var offset = (paginationFilter.PageNumber - 1) * paginationFilter.PageSize;
                 parameters.Add("offset", offset);
                 parameters.Add("limit", paginationFilter.PageSize);
 
@@ -426,7 +424,7 @@ namespace AIAgentServer.Services
                     UpdatedAt = result.updated_at,
                     ViewCount = result.view_count,
                     HelpfulCount = result.helpful_count,
-                    ExceptionAnalysisResult = result.result
+                    ExceptionAnalysisResult = JsonConvert.DeserializeObject<ExceptionAnalysisResult>(Util.DecodeMessageFromBase64((string)result.result))
                 };
             }
             catch (Exception ex)

@@ -2,7 +2,6 @@ using Microsoft.ML.Data;
 using Newtonsoft.Json;
 using Swashbuckle.AspNetCore.SwaggerGen;
 using System.Net.Http;
-using static AIAgentServer.Helpers.Integration.YmlSetting;
 
 namespace AIAgentServer.Helpers.Integration
 {

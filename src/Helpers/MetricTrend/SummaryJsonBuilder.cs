@@ -1,4 +1,4 @@
-using AIAgentServer.Helpers.Util;
+using static AIAgentServer.Helpers.Util;
 using AIAgentServer.Models.MetricTrendDTO;
 
 namespace AIAgentServer.Helpers.MetricTrend

@@ -112,4 +112,55 @@ namespace AIAgentServer.Helpers.Quartz
         public string WriteCount { get; set; }
         public string WriteTimeSeconds { get; set; }
     }
+
+    /// <summary>
+    /// One row of an EXPLAIN plan, every column as text.
+    /// </summary>
+    public class MySqlExecPlan
+    {
+        public string Id { get; set; }
+        public string SelectType { get; set; }
+        public string Table { get; set; }
+        public string Partitions { get; set; }
+        public string Type { get; set; }
+        public string PossibleKeys { get; set; }
+        public string Key { get; set; }
+        public string KeyLen { get; set; }
+        public string Ref { get; set; }
+        public string Rows { get; set; }
+        public string Filtered { get; set; }
+        public string Extra { get; set; }
+    }
+
+    /// <summary>
+    /// One foreground thread with its current wait event.
+    /// </summary>
+    public class MySqlProcessList
+    {
+        public string Id { get; set; }
+        public string User { get; set; }
+        public string Host { get; set; }
+        public string Db { get; set; }
+        public string Time { get; set; }
+        public string State { get; set; }
+        public string Info { get; set; }
+        public string ThreadOsId { get; set; }
+        public string EventName { get; set; }
+        public string AvgWaitTime { get; set; }
+    }
+
+    /// <summary>
+    /// One row of SHOW PROCESSLIST.
+    /// </summary>
+    public class MySqlConnectionInfo
+    {
+        public string Id { get; set; }
+        public string User { get; set; }
+        public string Host { get; set; }
+        public string Db { get; set; }
+        public string Command { get; set; }
+        public string Time { get; set; }
+        public string State { get; set; }
+        public string Info { get; set; }
+    }
 }

@@ -388,13 +388,18 @@ namespace AIAgentServer.Models.SystemDTO
         public int time { get; set; }
         public string serverIPAddress { get; set; }
         public string connection { get; set; }
-        /// <summary>
-        /// timings is typed as Timings, whose definition is not among these classes.
-        /// </summary>
         public Request request { get; set; } = new Request();
         public Timings timings { get; set; } = new Timings();
         public Response response { get; set; } = new Response();
         public Cache cache { get; set; } = new Cache();
+    }
+
+    public class Timings
+    {
+    }
+
+    public class Creator
+    {
     }
 
     public class Header
@@ -408,9 +413,6 @@ namespace AIAgentServer.Models.SystemDTO
     {
         public string version { get; set; }
         public List<object> pages { get; set; } = new List<object>();
-        /// <summary>
-        /// creator is typed as Creator, whose definition is not among these classes.
-        /// </summary>
         public Creator creator { get; set; } = new Creator();
         public List<Entry> entries { get; set; } = new List<Entry>();
         public string comment { get; set; }
