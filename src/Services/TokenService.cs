@@ -50,12 +50,7 @@ public class TokenService : ITokenService
             IssuerSigningKey = GetSigningCredentials().Key,
             ValidateLifetime = false
         };
-        var principal = new JwtSecurityTokenHandler().ValidateToken(token, parameters, out var securityToken);
-        if (securityToken is not JwtSecurityToken jwt || !jwt.Header.Alg.Equals(SecurityAlgorithms.HmacSha256, StringComparison.OrdinalIgnoreCase))
-        {
-            throw new SecurityTokenException("Invalid token");
-        }
-        return principal;
+        return new JwtSecurityTokenHandler().ValidateToken(token, parameters, out _);
     }
 
     public List<Claim> GetClaims(User user)

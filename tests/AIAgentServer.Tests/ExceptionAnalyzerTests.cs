@@ -78,7 +78,8 @@ public class ExceptionAnalyzerTests
     [InlineData("OpenAI")]
     public async Task Analyze_WithEachOtherProvider_NamesTheException(string provider)
     {
-        var client = _env.Start(TestEnvironment.Provider(provider)).CreateClient();
+        using var app = _env.Start(TestEnvironment.Provider(provider));
+        var client = app.CreateClient();
         var message = $"no invoice lines {provider}";
 
         var result = await Analyze(client, DotNetException(message));
@@ -93,12 +94,12 @@ public class ExceptionAnalyzerTests
     [Fact]
     public async Task Analyze_WithNoneOrTwoProvidersOn_GivesNoAnalysis()
     {
-        var none = _env.Start(TestEnvironment.Provider("none")).CreateClient();
-        var two = _env.Start(new Dictionary<string, string> { ["Ollama__Active"] = "Y", ["Gemini__Active"] = "Y", ["OpenAI__Active"] = "N" }).CreateClient();
+        using var none = _env.Start(TestEnvironment.Provider("none"));
+        using var two = _env.Start(new Dictionary<string, string> { ["Ollama__Active"] = "Y", ["Gemini__Active"] = "Y", ["OpenAI__Active"] = "N" });
 
-        foreach (var client in new[] { none, two })
+        foreach (var app in new[] { none, two })
         {
-            var response = await client.PostAsJsonAsync($"{Route}/analyze?projectName=metrictrend", JavaException("switch"));
+            var response = await app.CreateClient().PostAsJsonAsync($"{Route}/analyze?projectName=metrictrend", JavaException("switch"));
             Assert.True(response.IsSuccessStatusCode);
             Assert.Equal("", await response.Content.ReadAsStringAsync());
         }
@@ -107,7 +108,7 @@ public class ExceptionAnalyzerTests
     [Fact]
     public async Task Analyze_WhenTheAnswerIsNotJson_KeepsItAsTheRootCause()
     {
-        var app = _env.Start(services: s => s.AddScoped<IOllamaService, PlainTextOllama>());
+        using var app = _env.Start(services: s => s.AddScoped<IOllamaService, PlainTextOllama>());
         var result = await Analyze(app.CreateClient(), JavaException("plain answer"));
 
         Assert.Equal("AI 분석 파싱 실패. 원본 응답을 확인하세요.", (string)result["summary"]);
@@ -168,11 +169,5 @@ public class ExceptionAnalyzerTests
         var javaFrame = Assert.Single(java.KeyCallPath);
         Assert.Equal(("com.shop.user.UserService", "findName", "com/shop/user/UserService.java", 8, "java"),
             (javaFrame.ClassName, javaFrame.MethodName, javaFrame.FilePath, javaFrame.LineNumber, javaFrame.Language));
-    }
-
-    private class PlainTextOllama : IOllamaService
-    {
-        public const string Answer = "I could not work out a fix for this.";
-        public Task<string> AnalyzeAsync(string systemPrompt, CancellationToken cancellationToken = default) => Task.FromResult(Answer);
     }
 }

@@ -62,7 +62,8 @@ public class MailTests
     [Fact]
     public async Task SendAdminEmail_WithEmailDisabled_SendsNothing()
     {
-        var client = _env.Start(new Dictionary<string, string> { ["AppSettings__EmailEnabled"] = "N" }).CreateClient();
+        using var app = _env.Start(new Dictionary<string, string> { ["AppSettings__EmailEnabled"] = "N" });
+        var client = app.CreateClient();
         var subject = "disabled " + Guid.NewGuid().ToString("N")[..6];
 
         var response = await client.PutAsync($"{Route}?to=ops@localhost&subject={subject}&html=h", null);

@@ -77,7 +77,8 @@ public class MetricTrendTests
     [InlineData("OpenAI")]
     public async Task Analysis_WithEachOtherProvider_NamesBothProjects(string provider)
     {
-        var client = _env.Start(TestEnvironment.Provider(provider)).CreateClient();
+        using var app = _env.Start(TestEnvironment.Provider(provider));
+        var client = app.CreateClient();
         var response = await client.PostAsync($"{Route}/metric-trend?projectName=metrictrend", TwoProjects());
         var result = await response.Content.ReadFromJsonAsync<JsonObject>();
 
@@ -108,7 +109,7 @@ public class MetricTrendTests
     [Fact]
     public async Task Analysis_WhenTheAnswerIsNotJson_IsStoredRawAndFails()
     {
-        var app = _env.Start(services: s => s.AddScoped<IOllamaService, PlainTextOllama>());
+        using var app = _env.Start(services: s => s.AddScoped<IOllamaService, PlainTextOllama>());
         var response = await app.CreateClient().PostAsync($"{Route}/metric-trend?projectName=metrictrend", Upload(("5001_CPU.csv", Csv(10, 0))));
 
         Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);
@@ -151,11 +152,5 @@ public class MetricTrendTests
     {
         Assert.Equal(("5001", "NETWORK-IN"), MetricFileNameParser.Parse("/data/5001_network-in.csv"));
         Assert.Throws<FormatException>(() => MetricFileNameParser.Parse("cpu.csv"));
-    }
-
-    private class PlainTextOllama : IOllamaService
-    {
-        public const string Answer = "The metrics look fine to me.";
-        public Task<string> AnalyzeAsync(string systemPrompt, CancellationToken cancellationToken = default) => Task.FromResult(Answer);
     }
 }

@@ -33,7 +33,6 @@ public sealed class TestEnvironment : IAsyncLifetime
     public WebApplicationFactory<Program> App { get; private set; }
 
     private Microsoft.AspNetCore.Builder.WebApplication _standIns;
-    private readonly List<IDisposable> _apps = new();
 
     public async Task InitializeAsync()
     {
@@ -108,7 +107,8 @@ public sealed class TestEnvironment : IAsyncLifetime
 
     /// <summary>
     /// Starts another instance of the program with these settings changed; the services given
-    /// replace the program's own.
+    /// replace the program's own. The caller disposes it, so that only one anomaly watch runs
+    /// while the watch's report is read.
     /// </summary>
     public WebApplicationFactory<Program> Start(Dictionary<string, string> settings = null, Action<IServiceCollection> services = null)
     {
@@ -123,7 +123,6 @@ public sealed class TestEnvironment : IAsyncLifetime
                 app = app.WithWebHostBuilder(b => b.ConfigureTestServices(services));
             }
             app.CreateClient().Dispose();
-            _apps.Add(app);
             return app;
         }
         finally
@@ -189,7 +188,8 @@ public sealed class TestEnvironment : IAsyncLifetime
 
     /// <summary>
     /// shop-api (APM) and shop-servers (SMS) for the system jobs; the watch projects are each listed
-    /// 40 times (5 for watch-learning), so one pass of the anomaly watch brings that many samples.
+    /// 40 times (5 for watch-learning), so one pass of the anomaly watch brings that many samples,
+    /// the 40 spot values of the project in order.
     /// </summary>
     private static JsonObject WhatapData()
     {
@@ -221,7 +221,7 @@ public sealed class TestEnvironment : IAsyncLifetime
         };
         AddWatch(projects, 7001, "watch-normal", 40, i => Spot(20, 100));
         AddWatch(projects, 7002, "watch-warn", 40, i => Spot(i == 39 ? 75 : 20, 100));
-        AddWatch(projects, 7003, "watch-critical", 40, i => Spot(i == 39 ? 95 : 20, 100));
+        AddWatch(projects, 7003, "watch-critical", 40, i => Spot(95, 100));
         AddWatch(projects, 7004, "watch-learning", 5, i => Spot(20, 100));
         return new JsonObject { ["accountToken"] = "stand-in-account-token", ["projects"] = projects };
     }
@@ -249,8 +249,15 @@ public sealed class TestEnvironment : IAsyncLifetime
 
     public async Task DisposeAsync()
     {
-        foreach (var app in _apps) app.Dispose();
+        App.Dispose();
         await _standIns.StopAsync();
         await _standIns.DisposeAsync();
     }
+}
+
+/// <summary>An Ollama provider whose answer is plain text, not JSON.</summary>
+public class PlainTextOllama : AIAgentServer.Services.IOllamaService
+{
+    public const string Answer = "I could not work out an answer in JSON.";
+    public Task<string> AnalyzeAsync(string systemPrompt, CancellationToken cancellationToken = default) => Task.FromResult(Answer);
 }
