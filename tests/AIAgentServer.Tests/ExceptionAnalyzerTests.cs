@@ -78,7 +78,7 @@ public class ExceptionAnalyzerTests
     [InlineData("OpenAI")]
     public async Task Analyze_WithEachOtherProvider_NamesTheException(string provider)
     {
-        using var app = _env.Start(TestEnvironment.Provider(provider));
+        await using var app = await _env.StartAsync(TestEnvironment.Provider(provider));
         var client = app.CreateClient();
         var message = $"no invoice lines {provider}";
 
@@ -94,8 +94,8 @@ public class ExceptionAnalyzerTests
     [Fact]
     public async Task Analyze_WithNoneOrTwoProvidersOn_GivesNoAnalysis()
     {
-        using var none = _env.Start(TestEnvironment.Provider("none"));
-        using var two = _env.Start(new Dictionary<string, string> { ["Ollama__Active"] = "Y", ["Gemini__Active"] = "Y", ["OpenAI__Active"] = "N" });
+        await using var none = await _env.StartAsync(TestEnvironment.Provider("none"));
+        await using var two = await _env.StartAsync(new Dictionary<string, string> { ["Ollama__Active"] = "Y", ["Gemini__Active"] = "Y", ["OpenAI__Active"] = "N" });
 
         foreach (var app in new[] { none, two })
         {
@@ -108,7 +108,7 @@ public class ExceptionAnalyzerTests
     [Fact]
     public async Task Analyze_WhenTheAnswerIsNotJson_KeepsItAsTheRootCause()
     {
-        using var app = _env.Start(services: s => s.AddScoped<IOllamaService, PlainTextOllama>());
+        await using var app = await _env.StartAsync(services: s => s.AddScoped<IOllamaService, PlainTextOllama>());
         var result = await Analyze(app.CreateClient(), JavaException("plain answer"));
 
         Assert.Equal("AI 분석 파싱 실패. 원본 응답을 확인하세요.", (string)result["summary"]);

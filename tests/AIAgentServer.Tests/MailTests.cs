@@ -62,7 +62,7 @@ public class MailTests
     [Fact]
     public async Task SendAdminEmail_WithEmailDisabled_SendsNothing()
     {
-        using var app = _env.Start(new Dictionary<string, string> { ["AppSettings__EmailEnabled"] = "N" });
+        await using var app = await _env.StartAsync(new Dictionary<string, string> { ["AppSettings__EmailEnabled"] = "N" });
         var client = app.CreateClient();
         var subject = "disabled " + Guid.NewGuid().ToString("N")[..6];
 

@@ -77,7 +77,7 @@ public class MetricTrendTests
     [InlineData("OpenAI")]
     public async Task Analysis_WithEachOtherProvider_NamesBothProjects(string provider)
     {
-        using var app = _env.Start(TestEnvironment.Provider(provider));
+        await using var app = await _env.StartAsync(TestEnvironment.Provider(provider));
         var client = app.CreateClient();
         var response = await client.PostAsync($"{Route}/metric-trend?projectName=metrictrend", TwoProjects());
         var result = await response.Content.ReadFromJsonAsync<JsonObject>();
@@ -109,7 +109,7 @@ public class MetricTrendTests
     [Fact]
     public async Task Analysis_WhenTheAnswerIsNotJson_IsStoredRawAndFails()
     {
-        using var app = _env.Start(services: s => s.AddScoped<IOllamaService, PlainTextOllama>());
+        await using var app = await _env.StartAsync(services: s => s.AddScoped<IOllamaService, PlainTextOllama>());
         var response = await app.CreateClient().PostAsync($"{Route}/metric-trend?projectName=metrictrend", Upload(("5001_CPU.csv", Csv(10, 0))));
 
         Assert.Equal(HttpStatusCode.InternalServerError, response.StatusCode);

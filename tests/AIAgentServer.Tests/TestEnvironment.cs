@@ -102,15 +102,16 @@ public sealed class TestEnvironment : IAsyncLifetime
             Environment.SetEnvironmentVariable(key, value);
         }
 
-        App = Start();
+        App = await StartAsync();
     }
 
     /// <summary>
     /// Starts another instance of the program with these settings changed; the services given
     /// replace the program's own. The caller disposes it, so that only one anomaly watch runs
-    /// while the watch's report is read.
+    /// while the watch's report is read. The program starts on a thread-pool thread, as under
+    /// Kestrel, so that its continuations do not queue behind the test runner's threads.
     /// </summary>
-    public WebApplicationFactory<Program> Start(Dictionary<string, string> settings = null, Action<IServiceCollection> services = null)
+    public async Task<WebApplicationFactory<Program>> StartAsync(Dictionary<string, string> settings = null, Action<IServiceCollection> services = null)
     {
         settings ??= new Dictionary<string, string>();
         var saved = settings.Keys.ToDictionary(k => k, Environment.GetEnvironmentVariable);
@@ -122,7 +123,7 @@ public sealed class TestEnvironment : IAsyncLifetime
             {
                 app = app.WithWebHostBuilder(b => b.ConfigureTestServices(services));
             }
-            app.CreateClient().Dispose();
+            await Task.Run(() => app.CreateClient().Dispose());
             return app;
         }
         finally
@@ -249,7 +250,7 @@ public sealed class TestEnvironment : IAsyncLifetime
 
     public async Task DisposeAsync()
     {
-        App.Dispose();
+        await App.DisposeAsync();
         await _standIns.StopAsync();
         await _standIns.DisposeAsync();
     }
