@@ -43,7 +43,7 @@ public static class WhatapStandIn
         {
             var project = FindProject(settings, request);
             if (project == null) return Unauthorized();
-            var code = (string)project["projectCode"]!.ToString();
+            var code = project["projectCode"]!.ToString();
             if (project["spots"] is JsonArray spots && spots.Count > 0)
             {
                 var turn = SpotTurns.AddOrUpdate(code, 0, (_, n) => n + 1);

@@ -15,24 +15,30 @@ public class ExceptionAnalyzerTests
 
     public ExceptionAnalyzerTests(TestEnvironment env) => _env = env;
 
+    private static string JavaTrace(string message) =>
+        "java.lang.NullPointerException: " + message + "\n" +
+        "\tat com.shop.user.UserService.findName(UserService.java:8)\n" +
+        "\tat org.springframework.web.servlet.FrameworkServlet.service(FrameworkServlet.java:897)\n" +
+        "\tat java.base/java.lang.Thread.run(Thread.java:833)";
+
+    private static string DotNetTrace(string message) =>
+        "System.InvalidOperationException: " + message + "\n" +
+        "   at System.Linq.ThrowHelper.ThrowNoElementsException()\n" +
+        "   at Billing.Services.InvoiceService.Total(Invoice invoice) in /src/Billing/Services/InvoiceService.cs:line 7\n" +
+        "   at Microsoft.AspNetCore.Mvc.Infrastructure.ActionMethodExecutor.Execute()";
+
     private static object JavaException(string message) => new
     {
         exceptionType = "java.lang.NullPointerException",
         exceptionMessage = message,
-        stackTrace = "java.lang.NullPointerException: " + message + "\n" +
-                     "\tat com.shop.user.UserService.findName(UserService.java:8)\n" +
-                     "\tat org.springframework.web.servlet.FrameworkServlet.service(FrameworkServlet.java:897)\n" +
-                     "\tat java.base/java.lang.Thread.run(Thread.java:833)"
+        stackTrace = JavaTrace(message)
     };
 
     private static object DotNetException(string message) => new
     {
         exceptionType = "System.InvalidOperationException",
         exceptionMessage = message,
-        stackTrace = "System.InvalidOperationException: " + message + "\n" +
-                     "   at System.Linq.ThrowHelper.ThrowNoElementsException()\n" +
-                     "   at Billing.Services.InvoiceService.Total(Invoice invoice) in /src/Billing/Services/InvoiceService.cs:line 7\n" +
-                     "   at Microsoft.AspNetCore.Mvc.Infrastructure.ActionMethodExecutor.Execute()"
+        stackTrace = DotNetTrace(message)
     };
 
     private static async Task<JsonObject> Analyze(HttpClient client, object request)
@@ -156,8 +162,8 @@ public class ExceptionAnalyzerTests
     public void StackTraceParser_KeepsTheApplicationFramesOfDotNetAndJavaTraces()
     {
         var parser = new StackTraceParserService();
-        var dotNet = parser.ParseStackTrace((string)JsonNode.Parse(System.Text.Json.JsonSerializer.Serialize(DotNetException("empty")))["stackTrace"]);
-        var java = parser.ParseStackTrace((string)JsonNode.Parse(System.Text.Json.JsonSerializer.Serialize(JavaException("null")))["stackTrace"]);
+        var dotNet = parser.ParseStackTrace(DotNetTrace("empty"));
+        var java = parser.ParseStackTrace(JavaTrace("null"));
 
         var frame = Assert.Single(dotNet.KeyCallPath);
         Assert.Equal(("Billing.Services.InvoiceService", "Total", "/src/Billing/Services/InvoiceService.cs", 7, "csharp"),

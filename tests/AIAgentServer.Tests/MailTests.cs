@@ -13,12 +13,7 @@ public class MailTests
 
     public MailTests(TestEnvironment env) => _env = env;
 
-    private static MultipartFormDataContent Attachment(string name, string text)
-    {
-        var form = new MultipartFormDataContent();
-        form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(text)), "formFile", name);
-        return form;
-    }
+    private static MultipartFormDataContent Attachment(string name, string text) => TestEnvironment.Form("formFile", (name, text));
 
     private MimeMessage Received(string subject)
     {

@@ -29,15 +29,7 @@ public class MetricTrendTests
         return csv.ToString();
     }
 
-    private static MultipartFormDataContent Upload(params (string name, string text)[] files)
-    {
-        var form = new MultipartFormDataContent();
-        foreach (var (name, text) in files)
-        {
-            form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(text)), "formFiles", name);
-        }
-        return form;
-    }
+    private static MultipartFormDataContent Upload(params (string name, string text)[] files) => TestEnvironment.Form("formFiles", files);
 
     private static MultipartFormDataContent TwoProjects() => Upload(
         ("5001_CPU.csv", Csv(10, 0.5)), ("5001_NETWORK-IN.csv", Csv(500, -2)), ("3001_CPU.csv", Csv(40, 0)));

@@ -150,6 +150,17 @@ public sealed class TestEnvironment : IAsyncLifetime
             .Build();
     }
 
+    /// <summary>A multipart form with each file under the same field name.</summary>
+    public static MultipartFormDataContent Form(string field, params (string name, string text)[] files)
+    {
+        var form = new MultipartFormDataContent();
+        foreach (var (name, text) in files)
+        {
+            form.Add(new ByteArrayContent(Encoding.UTF8.GetBytes(text)), field, name);
+        }
+        return form;
+    }
+
     public static async Task<T> Scalar<T>(string sql, params (string name, object value)[] parameters)
     {
         using var connection = new MySqlConnection(ConnectionString);
