@@ -211,10 +211,13 @@ namespace AIAgentServer.Services
                         result.AppendLine(msg);
 
                         // Fire-and-forget: the save is not awaited, so a failure there is neither
-                        // logged nor reported in the result.
+                        // logged nor reported in the result. Each save gets its own scope, since
+                        // one database connection can't serve two saves at once.
                         _ = Task.Run(async () =>
                         {
-                            var save = await systemService.SaveAlertAsync("관리자", level == AlertLevel.Critical ? "WHATAP_CRITICAL" : "WHATAP_WARN", "WHATAP_APM", name + "(" + group.ProjectName + ")", msg);
+                            using var saveScope = serviceScopeFactory.CreateScope();
+                            saveScope.ServiceProvider.GetRequiredService<IMySqldbConnect>().ProjectName = "metrictrend";
+                            var save = await saveScope.ServiceProvider.GetRequiredService<ISystemService>().SaveAlertAsync("관리자", level == AlertLevel.Critical ? "WHATAP_CRITICAL" : "WHATAP_WARN", "WHATAP_APM", name + "(" + group.ProjectName + ")", msg);
                         });
 
                         // Slack posting needs the configuration value to be exactly "Y". A new

@@ -11,16 +11,17 @@ public class AnomalyWatchTests
     public AnomalyWatchTests(TestEnvironment env) => _env = env;
 
     [Fact]
-    public async Task FirstPass_StoresTheCriticalAlertAndPostsItToSlack()
+    public async Task FirstPass_StoresBothAlertsOfThePassAndPostsThemToSlack()
     {
+        // The warn and the critical alert of one pass are saved at the same time.
         var alerts = await TestEnvironment.Eventually(
-            () => TestEnvironment.Scalar<long>("SELECT COUNT(*) FROM ALERT WHERE ENTITY_TYPE = 'WHATAP_CRITICAL' AND DESCRIPTION = '' AND READTYPE = 'N'"),
-            n => n > 0);
+            () => TestEnvironment.Scalar<long>("SELECT COUNT(DISTINCT ENTITY_TYPE) FROM ALERT WHERE ENTITY_TYPE IN ('WHATAP_CRITICAL', 'WHATAP_WARN') AND DESCRIPTION = '' AND READTYPE = 'N'"),
+            n => n == 2);
         var posts = await TestEnvironment.Eventually(
             () => Task.FromResult(File.Exists(_env.SlackLog) ? File.ReadAllText(_env.SlackLog) : ""),
             text => text.Contains("watch-critical"));
 
-        Assert.True(alerts > 0);
+        Assert.Equal(2, alerts);
         Assert.Contains("[CRITICAL] [watch-critical(7003)]", posts);
         Assert.Contains("#alerts", posts);
     }
