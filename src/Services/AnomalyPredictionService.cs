@@ -56,7 +56,6 @@ namespace AIAgentServer.Services
                 {
                     using (var scope = serviceScopeFactory.CreateScope())
                     {
-                        scope.ServiceProvider.GetRequiredService<IMySqldbConnect>().ProjectName = "metrictrend";
                         var systemService = scope.ServiceProvider.GetRequiredService<ISystemService>();
 
                         // APM 을 이용한 WAS 사용량 예측
