@@ -59,6 +59,7 @@ public class SystemTests
         Assert.Equal("shop-api", (string)list[0]["projectName"]);
         Assert.Equal(1, (int)list[0]["total"]);
         Assert.Equal("user is null", (string)list[0]["records"][0]["msg"]);
+        Assert.Equal("java.lang.NullPointerException", (string)list[0]["records"][0]["class"]);
     }
 
     [Fact]

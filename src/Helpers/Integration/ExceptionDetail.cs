@@ -5,10 +5,11 @@ namespace AIAgentServer.Helpers.Integration;
 public class ExceptionDetail
 {
     /// <summary>
-    /// "class" is a C# keyword, so the JSON name is mapped onto className. This attribute only
-    /// affects System.Text.Json, not Newtonsoft.
+    /// "class" is a C# keyword, so the JSON name is mapped onto className for both Newtonsoft
+    /// (reading Whatap) and System.Text.Json (writing the API answer).
     /// </summary>
     [JsonPropertyName("class")]
+    [Newtonsoft.Json.JsonProperty("class")]
     public string className { get; set; }
     public string errorSnapId { get; set; }
     public int count { get; set; }
