@@ -64,7 +64,8 @@ namespace AIAgentServer.Controllers
                 var route = Request.Path.Value;
                 var validFilter = new PaginationFilter(paginationFilter.PageNumber, paginationFilter.PageSize);
                 var guides = await _searchService.GetAllExceptionGuidesAsync(validFilter, searchCriteria);
-                var pagedReponse = PaginationHelper.CreatePagedReponse<ExceptionGuide>(guides, validFilter, guides.Count, _uriService, route);
+                var totalRecords = await _searchService.CountExceptionGuidesAsync(searchCriteria);
+                var pagedReponse = PaginationHelper.CreatePagedReponse<ExceptionGuide>(guides, validFilter, totalRecords, _uriService, route);
 
                 return Ok(pagedReponse);
             }

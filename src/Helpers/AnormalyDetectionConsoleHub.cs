@@ -17,7 +17,7 @@ public class AnormalyDetectionConsoleHub : Hub
 
     public override Task OnConnectedAsync()
     {
-        var username = Context.GetHttpContext().Request.Query["username"];
+        var username = Context.GetHttpContext().Request.Query["username"].ToString();
         userConnections[username] = Context.ConnectionId;
 
         return base.OnConnectedAsync();
@@ -25,9 +25,9 @@ public class AnormalyDetectionConsoleHub : Hub
 
     public override Task OnDisconnectedAsync(Exception exception)
     {
-        var username = Context.GetHttpContext().Request.Query["username"];
-        // Removes by username, so closing an old tab can drop a newer connection's entry.
-        userConnections.TryRemove(username, out _);
+        var username = Context.GetHttpContext().Request.Query["username"].ToString();
+        // Removes the entry only while it still holds this connection, so a newer tab's entry stays.
+        userConnections.TryRemove(new KeyValuePair<string, string>(username, Context.ConnectionId));
 
         return base.OnDisconnectedAsync(exception);
     }

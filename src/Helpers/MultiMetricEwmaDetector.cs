@@ -44,7 +44,8 @@ namespace AIAgentServer.Helpers
         }
 
         /// <summary>
-        /// Returns true only after MinConsecutive successive values exceed mean + K*sd. Not
+        /// Returns true only after MinConsecutive successive values exceed the mean + K*sd of the
+        /// values before them. Not
         /// thread-safe: the state dictionaries are plain Dictionary.
         /// </summary>
         public bool Check(string projectKey, string metricName, float value,
@@ -79,20 +80,24 @@ namespace AIAgentServer.Helpers
 
             // EWMA 업데이트
             float oldMean = state.Mean;
+            // The value is tested against the mean and spread from before it, since a spread
+            // that already holds the value's own deviation can never be exceeded by it.
+            float oldSd = (float)Math.Sqrt(state.Var);
             // Example: alpha 0.2, mean 100, value 200 gives 0.2*200 + 0.8*100 = 120.
             state.Mean = (Alpha * value) + ((1 - Alpha) * oldMean);
 
             // The deviation is measured from the updated mean, so with 200 the diff is 80, not
             // 100.
             float diff = value - state.Mean;
-            // Variance example from zero: 0.2*80*80 = 1280, sd about 35.8, upper about 227.
+            // Variance example from zero: 0.2*80*80 = 1280, sd about 35.8, against which the next
+            // value is tested.
             state.Var = (Alpha * diff * diff) + ((1 - Alpha) * state.Var);
 
             float sd = (float)Math.Sqrt(state.Var);
             mean = state.Mean;
             std = sd;
 
-            float upper = state.Mean + (K * sd);
+            float upper = oldMean + (K * oldSd);
 
             // 임계치 체크: 값이 설정된 임계치보다 낮으면 정상으로 처리
             if (_metricMinThresholds.TryGetValue(metricName, out float minThreshold) && value < minThreshold)

@@ -255,7 +255,7 @@ namespace AIAgentServer.Helpers
                 }
                 else if (dbName == "sysmon") {
                     command.CommandText = @"CREATE TABLE IF NOT EXISTS `APIRUN_NOTICE` (" +
-                        "  `NOTICE_ID` int NOT NULL AUTO_INCREMENT, `TITLE` varchar(000) NOT NULL, `MESSAGE` varchar(5000) NOT NULL, " +
+                        "  `NOTICE_ID` int NOT NULL AUTO_INCREMENT, `TITLE` varchar(200) NOT NULL, `MESSAGE` varchar(5000) NOT NULL, " +
                         "`CREATED_DATE` datetime NOT NULL, `UPDATED_DATE` datetime DEFAULT NULL, PRIMARY KEY(`NOTICE_ID`) ) ENGINE = InnoDB";
                     await command.ExecuteNonQueryAsync(); //create notice table
 
@@ -614,7 +614,7 @@ namespace AIAgentServer.Helpers
                                               `UPDATED_DATE` datetime DEFAULT NULL,
                                               PRIMARY KEY (`ENDURANCE_TEST_ID`),
                                               KEY `fn_compound_test_id_idx` (`TEST_ID`),
-                                              CONSTRAINT `fn_endurance_test_id` FOREIGN KEY (`TEST_ID`) REFERENCES `apirun_test` (`TEST_ID`) ON DELETE CASCADE ON UPDATE CASCADE
+                                              CONSTRAINT `fn_endurance_test_id` FOREIGN KEY (`TEST_ID`) REFERENCES `APIRUN_TEST` (`TEST_ID`) ON DELETE CASCADE ON UPDATE CASCADE
                                             ) ENGINE=InnoDB AUTO_INCREMENT=1";
                     await command.ExecuteNonQueryAsync(); //create apirun_endurance_test
 
@@ -838,8 +838,10 @@ namespace AIAgentServer.Helpers
                     await command.ExecuteNonQueryAsync(); //create apirun_user
 
                     // The hash is computed once and reused for both seed users, so they share the
-                    // same initial password. The 2b revision is requested explicitly.
-                    string password = BCrypt.Net.BCrypt.HashPassword("1234", BCrypt.Net.BCrypt.GenerateSalt(11, 'b'));
+                    // same initial password: the admin password setting (Base64), or a random one
+                    // while that setting is empty. The 2b revision is requested explicitly.
+                    string seedPassword = String.IsNullOrEmpty(_uOptions.AdminPasswd) ? Convert.ToBase64String(RandomNumberGenerator.GetBytes(16)) : DecodeMessageFromBase64(_uOptions.AdminPasswd);
+                    string password = BCrypt.Net.BCrypt.HashPassword(seedPassword, BCrypt.Net.BCrypt.GenerateSalt(11, 'b'));
                     // The hash is concatenated into the SQL text. A BCrypt hash contains no single
                     // quote, so the literal stays intact.
                     command.CommandText = "INSERT INTO APIRUN_USER(TEAM, FIRST_NAME, LAST_NAME, PASSWORD, EMAIL, ACTIVE, USER_GROUP,CREATED_DATE) VALUES('관리자', '길동', '홍', '" + password + "', 'admin@mail.example', 'Y', '관리자',now())";
@@ -1088,7 +1090,7 @@ namespace AIAgentServer.Helpers
                                           PRIMARY KEY (`HOST_USAGE_DETAIL_ID`), 
                                           UNIQUE KEY `HOST_USAGE_DETAIL_ID_UNIQUE` (`HOST_USAGE_DETAIL_ID`),  
                                           KEY `fn_host_id1` (`HOST_ID`),  CONSTRAINT `fn_host_id1` FOREIGN KEY (`HOST_ID`) 
-                                          REFERENCES `apirun_host` (`HOST_ID`) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=InnoDB AUTO_INCREMENT=1";
+                                          REFERENCES `APIRUN_HOST` (`HOST_ID`) ON DELETE CASCADE ON UPDATE CASCADE ) ENGINE=InnoDB AUTO_INCREMENT=1";
                     await command.ExecuteNonQueryAsync(); //create apirun_host_usage_detail
 
                     command.CommandText = @"CREATE TABLE `APIRUN_HOST_SETTING` ( 
@@ -1323,6 +1325,7 @@ namespace AIAgentServer.Helpers
                     await command.ExecuteNonQueryAsync(); //create apirun_whatap_sms
 
                     command.CommandText = "CREATE TABLE `APIRUN_WHATAP_SMS_FILTER` (   `WHATAP_SMS_FILTER_ID` INT NOT NULL AUTO_INCREMENT,  `PCODE` INT DEFAULT NULL,  `FILTER` VARCHAR(1000) DEFAULT NULL,  `CREATED_DATE` DATETIME NOT NULL,  PRIMARY KEY (`WHATAP_SMS_FILTER_ID`),  UNIQUE KEY `WHATAP_SMS_FILTER_ID_UNIQUE` (`WHATAP_SMS_FILTER_ID`)) ENGINE=InnoDB AUTO_INCREMENT=1 ";
+                    await command.ExecuteNonQueryAsync(); //create apirun_whatap_sms_filter
 
                     command.CommandText = @"CREATE TABLE `APIRUN_WHATAP_APM` (
                                                     `WHATAP_APM_ID` INT NOT NULL AUTO_INCREMENT,
@@ -1382,7 +1385,7 @@ namespace AIAgentServer.Helpers
                                             IFNULL(SUM((CASE WHEN (`b`.`status` = '" + TuningStatus.확인완료.ToString() + @"') THEN 1 ELSE 0 END)),0) AS `Closed`, 
                                             IFNULL(SUM((CASE WHEN (`b`.`status` = '" + TuningStatus.조건부확인완료.ToString() + @"') THEN 1 ELSE 0 END)),0) AS `Closed1`, 
                                             IFNULL(SUM((CASE WHEN ((`b`.`status` = '" + TuningStatus.확인완료.ToString() + @"') or (`b`.`status` = '" + TuningStatus.조건부확인완료.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `ClosedSum`, 
-                                            IFNULL((ROUND((IFNULL(SUM((CASE WHEN ((`b`.`status` = '" + TuningStatus.확인완료.ToString() + @"') or (`b`.`status` = '" + TuningStatus.조건부확인완료.ToString() + @"')) THEN 1 ELSE 0 END)),0) / greatest(count(0),1)),0) * 100),0) AS `해결율`, 
+                                            IFNULL(ROUND(((IFNULL(SUM((CASE WHEN ((`b`.`status` = '" + TuningStatus.확인완료.ToString() + @"') or (`b`.`status` = '" + TuningStatus.조건부확인완료.ToString() + @"')) THEN 1 ELSE 0 END)),0) / greatest(count(0),1)) * 100),0),0) AS `해결율`, 
                                             IFNULL(SUM((CASE WHEN (`b`.`deftype` is not null) THEN 1 ELSE 0 END)),0) AS `DefectSum`, 
                                             IFNULL(SUM((CASE WHEN (`b`.`deftype` = '기능') THEN 1 ELSE 0 END)),0) AS `기능`, IFNULL(SUM((CASE WHEN (`b`.`deftype` = '화면표준') THEN 1 ELSE 0 END)),0) AS `화면표준`, IFNULL(SUM((CASE WHEN (`b`.`deftype` = '화면구성') THEN 1 ELSE 0 END)),0) AS `화면구성`, IFNULL(SUM((CASE WHEN (`b`.`deftype` = '메시지') THEN 1 ELSE 0 END)),0) AS `메시지`, IFNULL(SUM((CASE WHEN (`b`.`deftype` = '데이터') THEN 1 ELSE 0 END)),0) AS `데이터`, IFNULL(SUM((CASE WHEN (`b`.`deftype` = '출력') THEN 1 ELSE 0 END)),0) AS `출력`, IFNULL(SUM((CASE WHEN (`b`.`deftype` = '성능') THEN 1 ELSE 0 END)),0) AS `성능`, IFNULL(SUM((CASE WHEN (`b`.`deftype` = '환경') THEN 1 ELSE 0 END)),0) AS `환경`, IFNULL(SUM((CASE WHEN (`b`.`deftype` = '기타') THEN 1 ELSE 0 END)),0) AS `기타` 
                                             from  (`APIRUN_SCENARIO_TEST` `a` 
@@ -1403,21 +1406,21 @@ namespace AIAgentServer.Helpers
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '상') AND (`func`.`status` = '" + TestStatus.실패.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `MCP_FAIL`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '상') AND (`func`.`status` = '" + TestStatus.제외.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `MCP_EXCLUDE`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '상') AND (`func`.`status` = '" + TestStatus.미수행.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `MCP_NORUN`, 
-                                            ifnull(round(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '상') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`func`.`priority` = 'MCP') 
+                                            ifnull(round(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '상') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`func`.`priority` = '상') 
                                              AND (`func`.`status` <> '" + TestStatus.제외.ToString() + @"') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `MCP_진척율`, 
                                             IFNULL(SUM((CASE WHEN (`func`.`priority` = '중') THEN 1 ELSE 0 END)),0) AS `CP_TOTAL`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `CP_PASS`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.실패.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `CP_FAIL`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.제외.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `CP_EXCLUDE`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.미수행.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `CP_NORUN`, 
-                                            IFNULL(ROUND(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`func`.`priority` = 'CP') 
+                                            IFNULL(ROUND(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`func`.`priority` = '중') 
                                             AND (`func`.`status` <> '" + TestStatus.제외.ToString() + @"') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `CP_진척율`, 
                                             IFNULL(SUM((CASE WHEN (`func`.`priority` = '하') THEN 1 ELSE 0 END)),0) AS `ETC_TOTAL`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `ETC_PASS`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.실패.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `ETC_FAIL`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.제외.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `ETC_EXCLUDE`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.미수행.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `ETC_NORUN`, 
-                                            IFNULL(ROUND(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`func`.`priority` = '기타') 
+                                            IFNULL(ROUND(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`func`.`priority` = '하') 
                                             AND (`func`.`status` <> '" + TestStatus.제외.ToString() + @"') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `ETC_진척율`
                                             from 
                                               (
@@ -1435,8 +1438,11 @@ namespace AIAgentServer.Helpers
                     // This reads the alert settings so the response-time thresholds can be written
                     // into the view text as literals. Changing the settings later does not change
                     // views that already exist. The views must be recreated for new thresholds to
-                    // apply.
+                    // apply. That read takes its own connection, so this method's connection, which
+                    // holds the transaction, is put back afterwards.
+                    MySqlConnection tableConnection = Connection;
                     List<Models.SystemDTO.AlertSetting> alertList = await GetAlertSettingAsync(false);
+                    Connection = tableConnection;
                     // If no RESPONSE_TIME row is found, both thresholds stay 0.
                     int rtWarning = 0;
                     int rtCritical = 0;
@@ -1467,19 +1473,19 @@ namespace AIAgentServer.Helpers
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '상') AND (`perf`.`RT` >= " + rtWarning.ToString() + @") AND (`perf`.`RT` <= " + rtCritical.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `MCP_3_8`,
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '상') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `MCP_3`, 
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '상') AND (`perf`.`RT` = 0)) THEN 1 ELSE 0 END)),0) AS `MCP_NORUN`, 
-                                            IFNULL(ROUND(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '상') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`perf`.`priority` = 'MCP') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `MCP_성공율`, 
+                                            IFNULL(ROUND(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '상') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`perf`.`priority` = '상') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `MCP_성공율`, 
                                             IFNULL(SUM((CASE WHEN (`perf`.`priority` = '중') THEN 1 ELSE 0 END)),0) AS `CP_TOTAL`, 
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` > " + rtCritical.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `CP_8`, 
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` >= " + rtWarning.ToString() + @") AND (`perf`.`RT` <= " + rtCritical.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `CP_3_8`, 
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `CP_3`, 
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` = 0)) THEN 1 ELSE 0 END)),0) AS `CP_NORUN`, 
-                                            ifnull(ROUND(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`perf`.`priority` = 'CP') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `CP_성공율`, 
+                                            ifnull(ROUND(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`perf`.`priority` = '중') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `CP_성공율`, 
                                             IFNULL(SUM((CASE WHEN (`perf`.`priority` = '하') THEN 1 ELSE 0 END)),0) AS `ETC_TOTAL`, 
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` > " + rtCritical.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `ETC_8`, 
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` >= " + rtWarning.ToString() + @") AND (`perf`.`RT` <= " + rtCritical.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `ETC_3_8`, 
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `ETC_3`, 
                                             IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` = 0)) THEN 1 ELSE 0 END)),0) AS `ETC_NORUN`, 
-                                            IFNULL(ROUND(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`perf`.`priority` = '기타') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `ETC_성공율`
+                                            IFNULL(ROUND(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / greatest(sum((case when (`perf`.`priority` = '하') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `ETC_성공율`
                                             FROM ( SELECT `a`.`type` AS `type`, 
                                             `a`.`biztype` AS `biztype`, 
                                             `a`.`priority` AS `priority`, 
@@ -1495,8 +1501,8 @@ namespace AIAgentServer.Helpers
 
                     // This is the service-side version of the scenario defect view. It joins
                     // service, service test and tuning rows, so only services with at least one
-                    // defect row appear. The 해결율 column is rounded before the ×100, as in the
-                    // scenario defect view.
+                    // defect row appear. The 해결율 column is a percentage rounded to a whole number,
+                    // as in the scenario defect view.
                     command.CommandText = @" CREATE  VIEW `SVCDEFECTDASHBOARDSUMMARY` AS 
                         SELECT `a`.`type` AS `Type`, 
                         COUNT(`a`.`svcid`) AS `Cnt`, 
@@ -1508,7 +1514,7 @@ namespace AIAgentServer.Helpers
                         IFNULL(SUM((CASE WHEN (`c`.`status` = '" + TuningStatus.확인완료.ToString() + @"') THEN 1 ELSE 0 END)),0) AS `Closed`, 
                         IFNULL(SUM((CASE WHEN (`c`.`status` = '" + TuningStatus.조건부확인완료.ToString() + @"') THEN 1 ELSE 0 END)),0) AS `Closed1`, 
                         IFNULL(SUM((CASE WHEN ((`c`.`status` = '" + TuningStatus.확인완료.ToString() + @"') or (`c`.`status` = '" + TuningStatus.조건부확인완료.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `ClosedSum`, 
-                        ifnull((round((IFNULL(SUM((CASE WHEN ((`c`.`status` = '" + TuningStatus.확인완료.ToString() + @"') OR (`c`.`status` = '" + TuningStatus.조건부확인완료.ToString() + @"')) THEN 1 ELSE 0 END)),0) / greatest(count(0),1)),0) * 100),0) AS `해결율`, 
+                        ifnull(round(((IFNULL(SUM((CASE WHEN ((`c`.`status` = '" + TuningStatus.확인완료.ToString() + @"') OR (`c`.`status` = '" + TuningStatus.조건부확인완료.ToString() + @"')) THEN 1 ELSE 0 END)),0) / greatest(count(0),1)) * 100),0),0) AS `해결율`, 
                         IFNULL(SUM((CASE WHEN (`c`.`deftype` IS NOT NULL) THEN 1 ELSE 0 END)),0) AS `DefectSum`, 
                         IFNULL(SUM((CASE WHEN (`c`.`deftype` = '기능') THEN 1 ELSE 0 END)),0) AS `기능`, 
                         IFNULL(SUM((CASE WHEN (`c`.`deftype` = '화면표준') THEN 1 ELSE 0 END)),0) AS `화면표준`, 
@@ -1537,21 +1543,21 @@ namespace AIAgentServer.Helpers
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '상') AND (`func`.`status` = '" + TestStatus.실패.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `MCP_FAIL`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '상') AND (`func`.`status` = '" + TestStatus.제외.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `MCP_`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '상') AND (`func`.`status` = '" + TestStatus.미수행.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `MCP_NORUN`, 
-                                            ifnull(round(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '상') AND (`func`.`status` = '" + TestStatus.미수행.ToString() + @"')) THEN 1 ELSE 0 END)),0) / GREATEST(sum((case when (`func`.`priority` = '상') 
+                                            ifnull(round(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '상') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) / GREATEST(sum((case when (`func`.`priority` = '상') 
                                             AND (`func`.`status` <> '" + TestStatus.제외.ToString() + @"') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `MCP_진척율`, 
                                             IFNULL(SUM((CASE WHEN (`func`.`priority` = '중') THEN 1 ELSE 0 END)),0) AS `CP_TOTAL`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `CP_PASS`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.실패.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `CP_FAIL`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.제외.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `CP_EXCLUDE`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.미수행.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `CP_NORUN`, 
-                                            ifnull(round(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.미수행.ToString() + @"')) THEN 1 ELSE 0 END)),0) / GREATEST(sum((case when (`func`.`priority` = '중') 
+                                            ifnull(round(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '중') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) / GREATEST(sum((case when (`func`.`priority` = '중') 
                                             AND (`func`.`status` <> '" + TestStatus.제외.ToString() + @"')THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `CP_진척율`, 
                                             IFNULL(SUM((CASE WHEN (`func`.`priority` = '하') THEN 1 ELSE 0 END)),0) AS `ETC_TOTAL`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `ETC_PASS`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.실패.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `ETC_FAIL`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.제외.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `ETC_EXCLUDE`, 
                                             IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.미수행.ToString() + @"')) THEN 1 ELSE 0 END)),0) AS `ETC_NORUN`, 
-                                            ifnull(round(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.미수행.ToString() + @"')) THEN 1 ELSE 0 END)),0) / GREATEST(sum((case when (`func`.`priority` = '하') 
+                                            ifnull(round(((IFNULL(SUM((CASE WHEN ((`func`.`priority` = '하') AND (`func`.`status` = '" + TestStatus.성공.ToString() + @"')) THEN 1 ELSE 0 END)),0) / GREATEST(sum((case when (`func`.`priority` = '하') 
                                             AND (`func`.`status` <> '" + TestStatus.제외.ToString() + @"') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `ETC_진척율` 
                                             FROM 
                                             (
@@ -1580,19 +1586,19 @@ namespace AIAgentServer.Helpers
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '상') AND (`perf`.`RT` >= " + rtWarning.ToString() + @") AND (`perf`.`RT` <= " + rtCritical.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `MCP_3_8`, 
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '상') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `MCP_3`, 
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '상') AND (`perf`.`RT` = 0)) THEN 1 ELSE 0 END)),0) AS `MCP_NORUN`, 
-                                                ifnull(round(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '상') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / GREATEST(SUM((CASE WHEN (`perf`.`priority` = 'MCP') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `MCP_성공율`, 
+                                                ifnull(round(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '상') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / GREATEST(SUM((CASE WHEN (`perf`.`priority` = '상') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `MCP_성공율`, 
                                                 IFNULL(SUM((CASE WHEN (`perf`.`priority` = '중') THEN 1 ELSE 0 END)),0) AS `CP_TOTAL`, 
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` > " + rtCritical.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `CP_8`, 
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` >= " + rtWarning.ToString() + @") AND (`perf`.`RT` <= " + rtCritical.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `CP_3_8`, 
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `CP_3`, 
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` = 0)) THEN 1 ELSE 0 END)),0) AS `CP_NORUN`, 
-                                                ifnull(round(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / GREATEST(SUM((CASE WHEN (`perf`.`priority` = 'CP') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `CP_성공율`, 
+                                                ifnull(round(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '중') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / GREATEST(SUM((CASE WHEN (`perf`.`priority` = '중') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `CP_성공율`, 
                                                 IFNULL(SUM((CASE WHEN (`perf`.`priority` = '하') THEN 1 ELSE 0 END)),0) AS `ETC_TOTAL`, 
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` > " + rtCritical.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `ETC_8`, 
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` >= " + rtWarning.ToString() + @") AND (`perf`.`RT` <= " + rtCritical.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `ETC_3_8`, 
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) AS `ETC_3`, 
                                                 IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` = 0)) THEN 1 ELSE 0 END)),0) AS `ETC_NORUN`, 
-                                                ifnull(round(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / GREATEST(SUM((CASE WHEN (`perf`.`priority` = '기타') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `ETC_성공율`
+                                                ifnull(round(((IFNULL(SUM((CASE WHEN ((`perf`.`priority` = '하') AND (`perf`.`RT` > 0) AND (`perf`.`RT` < " + rtWarning.ToString() + @")) THEN 1 ELSE 0 END)),0) / GREATEST(SUM((CASE WHEN (`perf`.`priority` = '하') THEN 1 ELSE 0 END)),1)) * 100),0),0) AS `ETC_성공율`
                                                 FROM 
                                                 (
                                                     SELECT `a`.`type` AS `type`, 
@@ -2166,7 +2172,6 @@ GROUP BY SUBSTR(`apirun_jmeter_result`.`timeStamp`,
             List<Models.SystemDTO.AlertSetting> modelList = new List<Models.SystemDTO.AlertSetting>();
 
             try{
-                await OpenConnection();
                 // The column order matters because the mapping below reads row fields by position
                 // 0 to 5.
                 string statement = "SELECT ALERT_TYPE, ALERT_NAME, ALERT_ENABLED, ALERT_DURATION, ALERT_WARNING, ALERT_CRITICAL";

@@ -16,7 +16,7 @@ public class ServerSummaryChartHub : Hub
 
     public override Task OnConnectedAsync()
     {
-        var username = Context.GetHttpContext().Request.Query["username"];
+        var username = Context.GetHttpContext().Request.Query["username"].ToString();
         userConnections[username] = Context.ConnectionId;
 
         return base.OnConnectedAsync();
@@ -24,8 +24,8 @@ public class ServerSummaryChartHub : Hub
 
     public override Task OnDisconnectedAsync(Exception exception)
     {
-        var username = Context.GetHttpContext().Request.Query["username"];
-        userConnections.TryRemove(username, out _);
+        var username = Context.GetHttpContext().Request.Query["username"].ToString();
+        userConnections.TryRemove(new KeyValuePair<string, string>(username, Context.ConnectionId));
 
         return base.OnDisconnectedAsync(exception);
     }

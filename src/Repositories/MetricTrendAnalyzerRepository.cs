@@ -79,9 +79,9 @@ namespace AIAgentServer.Repositories
                     foreach (string projectCode in tempProjectList)
                     {
                         // Each code is parsed with int.Parse and looked up in the cached list; a
-                        // non-numeric code throws, and a code missing from the cache gives null
-                        // from Find, so reading ProjectName throws.
-                        projectNames.Append(whatapProjectData.Data.Find(x => x.ProjectCode == int.Parse(projectCode)).ProjectName);
+                        // non-numeric code throws, and a code missing from the cache stands for
+                        // itself.
+                        projectNames.Append(whatapProjectData.Data.Find(x => x.ProjectCode == int.Parse(projectCode))?.ProjectName ?? projectCode);
                         projectNames.Append(",");
                     }
 
@@ -94,13 +94,12 @@ namespace AIAgentServer.Repositories
                             AND PJT_NAME = '{Escape(projectNameList)}'";
                 
 
-                // The check matches on both UUID and project names, but the delete below matches
-                // on UUID alone, so an existing row is removed only when the names match too, and
-                // then every row with that UUID goes.
+                // The check and the delete both match on UUID and project names, so rows stored
+                // for other project names under the same UUID stay.
                 int recordCount = await _dbContext.Count(statement);
                 if (recordCount > 0)
                 {
-                    statement = "DELETE FROM APIRUN_METRIC_TREND WHERE UUID = '" + Escape(id) + "'";
+                    statement = "DELETE FROM APIRUN_METRIC_TREND WHERE UUID = '" + Escape(id) + "' AND PJT_NAME = '" + Escape(projectNameList) + "'";
                     _logger.LogInformation("StoreExceptionKnowledgeAsync statement : " + statement);
 
                     await _dbContext.NonQueryAsync(statement);

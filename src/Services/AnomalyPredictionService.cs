@@ -65,8 +65,8 @@ namespace AIAgentServer.Services
                             return result;
                         }).Result;
 
-                        // An empty fetch leaves the history untouched, but detection still runs on
-                        // the stored samples.
+                        // An empty fetch leaves the history untouched, and detection waits for new
+                        // samples rather than scoring the stored ones again.
                         if (_whatapApmUsageSummaryList.Count > 0)
                         {
                             whatApApmUsageSummaryList.AddRange(_whatapApmUsageSummaryList);
@@ -87,10 +87,10 @@ namespace AIAgentServer.Services
                                     whatApApmUsageSummaryList.Remove(_whatApApmUsageSummaryList[0]);
                                 }
                             }
-                        }
 
-                        string result = RunApmProjectAnomalyPrediction(systemService, whatApApmUsageSummaryList);
-                        await AnormalyDetectionConsoleHub.RunAnormalyDetectionAsync(_hubContext, result);
+                            string result = RunApmProjectAnomalyPrediction(systemService, whatApApmUsageSummaryList);
+                            await AnormalyDetectionConsoleHub.RunAnormalyDetectionAsync(_hubContext, result);
+                        }
                     }
                 }
                 catch (Exception ex)

@@ -73,9 +73,9 @@ namespace AIAgentServer.Services
                     if (_userOption.EmailEnabled == "Y")
                     {
                         using var smtp = new MailKit.Net.Smtp.SmtpClient();
-                        // A one-second timeout applies to each SMTP operation, so slow servers
-                        // cause failures that are then rethrown.
-                        smtp.Timeout = 1000 * 1;
+                        // A one-minute timeout applies to each SMTP operation; a server slower than
+                        // that causes a failure that is then rethrown.
+                        smtp.Timeout = 1000 * 60;
 
                         await smtp.ConnectAsync(_appSettings.SmtpHost, int.Parse(_appSettings.SmtpPort), MailKit.Security.SecureSocketOptions.StartTls, ct);
                         await smtp.AuthenticateAsync(_appSettings.EmailFrom, _appSettings.EmailPassword, ct);
@@ -133,7 +133,7 @@ namespace AIAgentServer.Services
                 {
                     using (var smtp = new MailKit.Net.Smtp.SmtpClient())
                     {
-                        smtp.Timeout = 1000 * 1;
+                        smtp.Timeout = 1000 * 60;
 
                         await smtp.ConnectAsync(_appSettings.SmtpHost, int.Parse(_appSettings.SmtpPort), MailKit.Security.SecureSocketOptions.StartTls, ct);
                         await smtp.AuthenticateAsync(_appSettings.EmailFrom, _appSettings.EmailPassword, ct);

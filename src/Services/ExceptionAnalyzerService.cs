@@ -239,9 +239,7 @@ namespace AIAgentServer.Services
         {
             var sb = new StringBuilder();
 
-            // This line is not an interpolated string, so the braces are sent to the model as
-            // literal text.
-            sb.AppendLine("당신은 전문 소프트웨어 디버거이자 {languageName} 코드 수정 전문가입니다.");
+            sb.AppendLine($"당신은 전문 소프트웨어 디버거이자 {language} 코드 수정 전문가입니다.");
             sb.AppendLine($"다음 {language} 코드를 분석하고 문제를 해결하는 구체적인 방법을 제시합니다.");
             sb.AppendLine();
             sb.AppendLine($"**예외 타입**: {request.ExceptionType}");

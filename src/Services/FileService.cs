@@ -81,6 +81,10 @@ namespace AIAgentServer.Services
                 subDirectory = subDirectory ?? string.Empty;
 
                 var target = ResolveUnderBase(_webHostEnvironment.ContentRootPath, subDirectory);
+                // The content root itself holds the application's files, which the clean-up below
+                // would delete, so the uploads need a folder of their own under it.
+                if (Path.GetRelativePath(_webHostEnvironment.ContentRootPath, target) == ".")
+                    throw new ArgumentException("Sub directory must name a folder under the base directory.", nameof(subDirectory));
 
                 if (Directory.Exists(target) == true)
                 {

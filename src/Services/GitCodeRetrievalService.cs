@@ -55,7 +55,10 @@ namespace AIAgentServer.Services
                 }
 
                 var content = await response.Content.ReadAsStringAsync();
-                var fileResponse = JsonSerializer.Deserialize<GitHubFileResponse>(content);
+                var fileResponse = JsonSerializer.Deserialize<GitHubFileResponse>(content, new JsonSerializerOptions
+                {
+                    PropertyNameCaseInsensitive = true
+                });
 
                 // A response with no content field, such as a directory listing or an unexpected
                 // shape, yields null here rather than an exception.
@@ -86,13 +89,14 @@ namespace AIAgentServer.Services
             if (content == null) return null;
 
             var lines = content.Split('\n');
-            // Here lineNumber is used directly as a 0-based index. For example, lineNumber 40 with
-            // 15 context lines gives indices 25..55, which are reported as StartLine 26 and
-            // EndLine 56.
-            var startLine = Math.Max(0, lineNumber - contextLines);
-            var endLine = Math.Min(lines.Length - 1, lineNumber + contextLines);
+            // lineNumber is 1-based; a line past the end of the file is taken as the last line.
+            // For example, lineNumber 40 with 15 context lines gives indices 24..54, which are
+            // reported as StartLine 25 and EndLine 55.
+            var targetIndex = Math.Min(lineNumber, lines.Length) - 1;
+            var startLine = Math.Max(0, targetIndex - contextLines);
+            var endLine = Math.Min(lines.Length - 1, targetIndex + contextLines);
             // Try to find method boundaries
-            var methodBounds = FindMethodBounds(lines, lineNumber);
+            var methodBounds = FindMethodBounds(lines, targetIndex);
             if (methodBounds.HasValue)
             {
                 startLine = methodBounds.Value.start;

@@ -240,6 +240,43 @@ namespace AIAgentServer.Services
         }
 
         /// <summary>
+        /// Counts the guides that GetAllExceptionGuidesAsync pages through with the same criteria;
+        /// 0 on any error.
+        /// </summary>
+        public async Task<int> CountExceptionGuidesAsync(SearchCriteria searchCriteria)
+        {
+            try
+            {
+                var conditions = new List<string>();
+                var parameters = new DynamicParameters();
+
+                if (!string.IsNullOrEmpty(searchCriteria.ExceptionType))
+                {
+                    conditions.Add("exception_type LIKE @exceptionType");
+                    parameters.Add("exceptionType", $"%{searchCriteria.ExceptionType}%");
+                }
+
+                if (!string.IsNullOrEmpty(searchCriteria.ServiceName))
+                {
+                    conditions.Add("service_name LIKE @serviceName");
+                    parameters.Add("serviceName", $"%{searchCriteria.ServiceName}%");
+                }
+
+                var whereClause = conditions.Any() ? $"WHERE {string.Join(" AND ", conditions)}" : "";
+                return await (await _dbContext.OpenConnection()).ExecuteScalarAsync<int>($"SELECT COUNT(*) FROM exception_guides {whereClause}", parameters);
+            }
+            catch (Exception ex)
+            {
+                _logger.LogError(ex, "Error counting exception guides");
+                return 0;
+            }
+            finally
+            {
+                await _dbContext.CloseConnection();
+            }
+        }
+
+        /// <summary>
         /// Gathers the totals and the five most frequent types and services on one open connection,
         /// so all five queries must finish before it is closed.
         /// </summary>

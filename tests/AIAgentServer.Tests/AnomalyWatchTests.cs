@@ -1,3 +1,4 @@
+using AIAgentServer.Helpers;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
@@ -24,6 +25,16 @@ public class AnomalyWatchTests
         Assert.Equal(2, alerts);
         Assert.Contains("[CRITICAL] [watch-critical(7003)]", posts);
         Assert.Contains("#alerts", posts);
+    }
+
+    [Fact]
+    public void EwmaDetector_FlagsTheSecondOfTwoSuccessiveRisesAboveTheBand()
+    {
+        var detector = new MultiMetricEwmaDetector();
+
+        var flags = new[] { 50f, 50f, 50f, 60f, 70f }.Select(v => detector.Check("7001", "TPS", v, out _, out _, out _));
+
+        Assert.Equal(new[] { false, false, false, false, true }, flags);
     }
 
     [Fact]

@@ -143,6 +143,7 @@ public class ExceptionAnalyzerTests
         var page2 = await client.GetFromJsonAsync<JsonObject>($"{Route}/guides?projectName=metrictrend&exceptionType={type}&pageNumber=2&pageSize=2");
         var page3 = await client.GetFromJsonAsync<JsonObject>($"{Route}/guides?projectName=metrictrend&exceptionType={type}&pageNumber=3&pageSize=2");
         Assert.Equal(2, page1["data"].AsArray().Count);
+        Assert.Equal((3, 2), ((int)page1["totalRecords"], (int)page1["totalPages"]));
         Assert.Single(page2["data"].AsArray());
         Assert.Empty(page3["data"].AsArray());
 
@@ -156,6 +157,18 @@ public class ExceptionAnalyzerTests
         Assert.Equal(HttpStatusCode.OK, cleanup.StatusCode);
         Assert.Equal(0, await TestEnvironment.Scalar<long>("SELECT COUNT(*) FROM exception_guides WHERE exception_type = 'java.lang.NullPointerException'"));
         Assert.Equal(HttpStatusCode.BadRequest, tooSoon.StatusCode);
+    }
+
+    [Fact]
+    public async Task CodeBlock_OfAFramesLastLine_EndsThere()
+    {
+        using var scope = _env.App.Services.CreateScope();
+        var git = scope.ServiceProvider.GetRequiredService<GitCodeRetrievalService>();
+
+        var block = await git.GetCodeBlockAsync("aiagent", "sample-app", "com/shop/user/UserService.java", 10, 2);
+
+        Assert.Equal((8, 10, 10), (block.StartLine, block.EndLine, block.TargetLine));
+        Assert.EndsWith("}", block.Code);
     }
 
     [Fact]

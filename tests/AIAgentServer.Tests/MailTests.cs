@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using MimeKit;
 using Xunit;
@@ -52,6 +53,34 @@ public class MailTests
 
         Assert.Equal(HttpStatusCode.BadRequest, missing.StatusCode);
         Assert.Equal(HttpStatusCode.BadRequest, escaping.StatusCode);
+    }
+
+    [Fact]
+    public async Task SendAdminEmail_WaitsForAMailServerThatAnswersAfterASecond()
+    {
+        // A relay in front of the SMTP stand-in that lets the greeting wait 1.5 seconds.
+        var relay = new TcpListener(IPAddress.Loopback, 0);
+        relay.Start();
+        var smtpPort = int.Parse(Environment.GetEnvironmentVariable("AppSettings__SmtpPort"));
+        var relaying = Task.Run(async () =>
+        {
+            using var client = await relay.AcceptTcpClientAsync();
+            await Task.Delay(1500);
+            using var server = new TcpClient();
+            await server.ConnectAsync(IPAddress.Loopback, smtpPort);
+            await Task.WhenAny(client.GetStream().CopyToAsync(server.GetStream()), server.GetStream().CopyToAsync(client.GetStream()));
+        });
+        await using var app = await _env.StartAsync(new Dictionary<string, string>
+        {
+            ["AppSettings__SmtpHost"] = "127.0.0.1", ["AppSettings__SmtpPort"] = ((IPEndPoint)relay.LocalEndpoint).Port.ToString()
+        });
+        var subject = "slow " + Guid.NewGuid().ToString("N")[..6];
+
+        var response = await app.CreateClient().PutAsync($"{Route}?to=ops@localhost&subject={subject}&html=<p>late</p>", null);
+        relay.Stop();
+
+        Assert.Equal(HttpStatusCode.NoContent, response.StatusCode);
+        Assert.NotNull(Received(subject));
     }
 
     [Fact]

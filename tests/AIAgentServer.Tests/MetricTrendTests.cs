@@ -4,7 +4,11 @@ using System.Text;
 using System.Text.Json.Nodes;
 using AIAgentServer.Helpers.MetricTrend;
 using AIAgentServer.Services;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.FileProviders;
+using Microsoft.Extensions.Logging.Abstractions;
 using Xunit;
 
 namespace AIAgentServer.Tests;
@@ -37,6 +41,8 @@ public class MetricTrendTests
     [Fact]
     public async Task Analysis_OfTwoProjects_IsStoredListedReadAndDeleted()
     {
+        // Other tests keep their analyses of today under other project names; the listing counts them all.
+        await TestEnvironment.Scalar<long>("DELETE FROM APIRUN_METRIC_TREND");
         var client = _env.App.CreateClient();
         var response = await client.PostAsync($"{Route}/metric-trend?projectName=metrictrend", TwoProjects());
         var result = await response.Content.ReadFromJsonAsync<JsonObject>();
@@ -124,19 +130,70 @@ public class MetricTrendTests
         Assert.Equal(new double[] { 10, 30, 50, 45 }, summary.Overview.SampledSeries);
     }
 
-    [Fact]
-    public void Summarizer_FindsTheAnomalyTimestampsAfterAStep()
+    /// <summary>The anomaly timestamps of a one-column series, with a row holding no value after index blankAfter.</summary>
+    private string[] Anomalies(string name, IEnumerable<int> values, int blankAfter = -1)
     {
-        var path = Path.Combine(_env.Folder, "5001_DISK.csv");
+        var path = Path.Combine(_env.Folder, name);
         var csv = new StringBuilder("time,disk\n");
-        for (int i = 0; i < 40; i++) csv.Append($"t{i:00},{(i < 30 ? 20 : 80)}\n");
+        foreach (var (value, i) in values.Select((v, i) => (v, i)))
+        {
+            csv.Append($"t{i:000},{value}\n");
+            if (i == blankAfter) csv.Append($"t{i:000}x,\n");
+        }
         File.WriteAllText(path, csv.ToString());
+        return new MetricSummarizer().SummarizeCsvForAnalysis(path).Overview.AnomalyTimestamps;
+    }
 
-        var anomalies = new MetricSummarizer().SummarizeCsvForAnalysis(path).Overview.AnomalyTimestamps;
+    [Fact]
+    public void Summarizer_FindsTheAnomalyTimestampsOfASustainedStep_NotOfOrdinaryNoise()
+    {
+        var step = Enumerable.Range(0, 100).Select(i => i < 80 ? 20 : 80).ToArray();
 
-        Assert.NotEmpty(anomalies);
-        Assert.All(anomalies, t => Assert.True(string.CompareOrdinal(t, "t30") >= 0, t));
-        Assert.Contains("t30", anomalies);
+        var anomalies = Anomalies("5001_DISK.csv", step);
+        var afterABlankRow = Anomalies("5002_DISK.csv", step, blankAfter: 10);
+        var noise = Anomalies("5003_DISK.csv", Enumerable.Range(0, 60).Select(i => i % 6 < 3 ? 45 : 55));
+
+        Assert.Equal("t091", anomalies.First());
+        Assert.All(anomalies, t => Assert.True(string.CompareOrdinal(t, "t080") >= 0, t));
+        Assert.Equal(anomalies, afterABlankRow);
+        Assert.Empty(noise);
+    }
+
+    [Fact]
+    public async Task Analysis_OfAProjectCodeMissingFromTheWhatapList_IsStoredUnderItsCode()
+    {
+        var client = _env.App.CreateClient();
+        var response = await client.PostAsync($"{Route}/metric-trend?projectName=metrictrend", Upload(("9999_CPU.csv", Csv(10, 0))));
+        var stored = await TestEnvironment.Scalar<long>("SELECT COUNT(*) FROM APIRUN_METRIC_TREND WHERE PJT_NAME = '9999'");
+        await client.DeleteAsync($"{Route}/{DateTime.Now:yyyy-MM-dd}?projectName=metrictrend&whatApProjectName=9999");
+
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        Assert.Equal(1, stored);
+    }
+
+    [Fact]
+    public async Task UploadFolder_MustBeAFolderUnderTheContentRoot()
+    {
+        var root = Directory.CreateDirectory(Path.Combine(_env.Folder, "content-root")).FullName;
+        File.WriteAllText(Path.Combine(root, "appsettings.json"), "{}");
+        var files = new List<IFormFile> { new FormFile(new MemoryStream(new byte[] { 1 }), 0, 1, "formFiles", "5001_CPU.csv") };
+        var service = new FileService(NullLogger<FileService>.Instance, new ContentRoot(root), null);
+
+        await Assert.ThrowsAsync<ArgumentException>(() => service.SaveFileListAsync(files, ""));
+        await Assert.ThrowsAsync<ArgumentException>(() => service.SaveFileListAsync(files, "."));
+        Assert.True(await service.SaveFileListAsync(files, "metric-trend"));
+        Assert.True(File.Exists(Path.Combine(root, "appsettings.json")));
+        Assert.True(File.Exists(Path.Combine(root, "metric-trend", "5001_CPU.csv")));
+    }
+
+    private sealed class ContentRoot(string path) : IWebHostEnvironment
+    {
+        public string ContentRootPath { get; set; } = path;
+        public string WebRootPath { get; set; }
+        public IFileProvider WebRootFileProvider { get; set; }
+        public IFileProvider ContentRootFileProvider { get; set; }
+        public string ApplicationName { get; set; }
+        public string EnvironmentName { get; set; }
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using AIAgentServer.Helpers.Integration;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
@@ -102,6 +103,26 @@ public class SystemTests
         Assert.Equal(35, (double)apm["cpuUsage"]);
         Assert.Equal(1, (double)apm["exceptionCount"]);
         Assert.NotNull(lists[2]);
+    }
+
+    [Fact]
+    public async Task ServerCpuUsage_ListsEachServer_AndNoneForAProjectWithoutServers()
+    {
+        var withServer = new WhatapClient(new OneAnswer("{\"pname\":\"shop-servers\",\"values\":\"{\\\"web1\\\":37.456}\"}")) { WhatApUrl = "http://whatap.test" };
+        var withoutServers = new WhatapClient(new OneAnswer("{\"pname\":\"shop-servers\",\"values\":\"{}\"}")) { WhatApUrl = "http://whatap.test" };
+
+        var usage = Assert.Single((await withServer.GetServerCpuUsage("tok-3001", "3001")).CpuUsageList);
+        Assert.Equal(("web1", "37.46"), (usage.Server, usage.CpuUsage));
+        Assert.Empty((await withoutServers.GetServerCpuUsage("tok-3001", "3001")).CpuUsageList);
+    }
+
+    /// <summary>A Whatap server that answers every request with the same JSON.</summary>
+    private sealed class OneAnswer(string json) : HttpMessageHandler, IHttpClientFactory
+    {
+        public HttpClient CreateClient(string name) => new(this, false);
+
+        protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) =>
+            Task.FromResult(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(json) });
     }
 
     /// <summary>Calls the summary route and returns the three lists the hub pushed.</summary>

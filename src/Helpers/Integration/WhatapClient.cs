@@ -311,8 +311,9 @@ namespace AIAgentServer.Helpers.Integration
                 var jsonResult = serializer.Deserialize<ServerCpuUsageList>(new JsonTextReader(streamReader));
                 _logger.Debug("GetServerCpuUsage:" + jsonResult.Pname);
 
-                // A null Values throws here and is logged and rethrown by the catch.
-                if (jsonResult.Values.Length > 0) {
+                // A null Values throws here and is logged and rethrown by the catch. An empty
+                // object "{}" holds no name:value pair and gives an empty list.
+                if (jsonResult.Values.Contains(':')) {
                     // Splitting on commas means a server name that contains a comma or colon
                     // breaks the pairing.
                     foreach (var item in jsonResult.Values.Split(new char[] { ',' }))

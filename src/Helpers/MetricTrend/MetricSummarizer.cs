@@ -110,8 +110,9 @@ namespace AIAgentServer.Helpers.MetricTrend
             // ======= 计算 Overview：所有服务器平均 =======
             // 先按时间戳把 valid server 的值对齐求平均（按行平均）
             var perTimestampAvg = new List<double>();
-            // Rows where every server is NaN add nothing, so the averaged series can be shorter
-            // than the timestamps.
+            // Rows where every server is NaN add nothing, so the averaged series keeps the
+            // timestamps of the rows it has.
+            var avgTimestamps = new List<string>();
             for (int i = 0; i < records.Count; i++)
             {
                 var valsAtTime = validServers
@@ -119,19 +120,22 @@ namespace AIAgentServer.Helpers.MetricTrend
                     .Where(v => !double.IsNaN(v))
                     .ToList();
                 if (valsAtTime.Any())
+                {
                     perTimestampAvg.Add(valsAtTime.Average());
+                    avgTimestamps.Add(timestamps[i]);
+                }
             }
 
-            var overall = BuildMetricStats(perTimestampAvg, timestamps, missingRateStr);
+            var overall = BuildMetricStats(perTimestampAvg, avgTimestamps, missingRateStr);
 
             // ======= 计算 ServerMetrics：每台服务器自己的统计 =======
             var serverMetrics = new Dictionary<string, MetricStats>();
             foreach (var s in validServers)
             {
                 var cleaned = perServerCleaned[s];
-                // Per-server stats get a null missing rate; cleaned values skip NaN rows, so
-                // indexes no longer match timestamps.
-                serverMetrics[s] = BuildMetricStats(cleaned, timestamps, null);
+                // Per-server stats get a null missing rate; cleaned values skip NaN rows, and so
+                // do the timestamps given with them.
+                serverMetrics[s] = BuildMetricStats(cleaned, timestamps.Where((t, i) => !double.IsNaN(perServerValues[s][i])).ToList(), null);
             }
 
             return new SummaryResult
@@ -206,7 +210,7 @@ namespace AIAgentServer.Helpers.MetricTrend
         }
 
         /// <summary>
-        /// A point is reported only when it is outside the EWMA limits and a CUSUM sum has crossed
+        /// A point is reported only when the EWMA is outside its limits and a CUSUM sum has crossed
         /// its threshold.
         /// </summary>
         private List<string> DetectAnomaliesHybrid(
@@ -243,9 +247,8 @@ namespace AIAgentServer.Helpers.MetricTrend
                 var upper = mean + L * sigma;
                 var lower = mean - L * sigma;
 
-                // Compares the raw value with the limits; the smoothed mean is updated but not
-                // used in this test.
-                bool ewmaAnomaly = x > upper || x < lower;
+                // The limits are those of the EWMA statistic, so the smoothed mean is tested.
+                bool ewmaAnomaly = sHighLow > upper || sHighLow < lower;
 
                 // ---- 2) CUSUM 检测均值漂移（渐变异常） ----
 
@@ -257,8 +260,8 @@ namespace AIAgentServer.Helpers.MetricTrend
                 // ---- 3) 只保留有实际意义 + 需要 CUSUM 确认的异常，抑制噪声 ----
                 if (ewmaAnomaly && cusumAnomaly)
                 {
-                    // Timestamp taken by position in the value list, which only lines up when no
-                    // values were dropped.
+                    // Timestamp taken by position in the value list; callers pass the timestamps
+                    // of the values they kept.
                     var ts = timestamps[i];
                     anomalies.Add(ts);
 

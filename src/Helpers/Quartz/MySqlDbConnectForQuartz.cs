@@ -332,7 +332,7 @@ namespace AIAgentServer.Helpers.Quartz
                 {
                     command.CommandText = "CREATE TABLE IF NOT EXISTS `APIRUN_NOTICE` (" +
                             "  `NOTICE_ID` int NOT NULL AUTO_INCREMENT, " +
-                            "`TITLE` varchar(000) NOT NULL, " +
+                            "`TITLE` varchar(200) NOT NULL, " +
                             "`MESSAGE` varchar(5000) NOT NULL, " +
                             "`CREATED_DATE` datetime NOT NULL, " +
                             "`UPDATED_DATE` datetime DEFAULT NULL, " +
@@ -838,8 +838,7 @@ namespace AIAgentServer.Helpers.Quartz
             {
 
                 // FORMAT=TREE output is a single EXPLAIN column of text, not the tabular columns
-                // read below. Each lookup therefore depends on the result containing those column
-                // names.
+                // read below.
                 string cmd_str = "explain format=tree " + statement;
                 _logger.Debug("GetMySqlExecPlanTreeAsync statement :" + cmd_str);
 
@@ -849,6 +848,13 @@ namespace AIAgentServer.Helpers.Quartz
                     foreach (DataRow dr in dt.Rows)
                     {
                         MySqlExecPlan execplan = new MySqlExecPlan();
+                        // A single EXPLAIN column holds the plan as text; it is kept in Extra.
+                        if (dt.Columns.Count == 1)
+                        {
+                            execplan.Extra = dr[0].ToString();
+                            execPlanList.Add(execplan);
+                            continue;
+                        }
                         execplan.Id = dr["id"].ToString();
                         execplan.SelectType = dr["select_type"].ToString();
                         execplan.Table = dr["table"].ToString();
@@ -926,6 +932,13 @@ namespace AIAgentServer.Helpers.Quartz
                     foreach (DataRow dr in dt.Rows)
                     {
                         MySqlExecPlan execplan = new MySqlExecPlan();
+                        // A single EXPLAIN column holds the plan as text; it is kept in Extra.
+                        if (dt.Columns.Count == 1)
+                        {
+                            execplan.Extra = dr[0].ToString();
+                            execPlanList.Add(execplan);
+                            continue;
+                        }
                         execplan.Id = dr["id"].ToString();
                         execplan.SelectType = dr["select_type"].ToString();
                         execplan.Table = dr["table"].ToString();
@@ -995,7 +1008,8 @@ namespace AIAgentServer.Helpers.Quartz
 
                 string cmd_str = "SELECT VARIABLE_VALUE " +
                                     " FROM " + schema + ".global_status " +
-                                    " WHERE VARIABLE_NAME IN ('Aborted_connects','Connections','Innodb_buffer_pool_read_requests','Innodb_buffer_pool_reads','Innodb_pages_read','Innodb_pages_written','Innodb_dblwr_writes','Innodb_buffer_pool_pages_flushed','Max_used_Connections','Queries','Questions','Slow_queries','Threads_connected','Uptime')";
+                                    " WHERE VARIABLE_NAME IN ('Aborted_connects','Connections','Innodb_buffer_pool_read_requests','Innodb_buffer_pool_reads','Innodb_pages_read','Innodb_pages_written','Innodb_dblwr_writes','Innodb_buffer_pool_pages_flushed','Max_used_Connections','Queries','Questions','Slow_queries','Threads_connected','Uptime')" +
+                                    " ORDER BY FIELD(VARIABLE_NAME, 'Aborted_connects','Connections','Innodb_buffer_pool_read_requests','Innodb_buffer_pool_reads','Innodb_pages_read','Innodb_pages_written','Innodb_dblwr_writes','Innodb_buffer_pool_pages_flushed','Max_used_Connections','Queries','Questions','Slow_queries','Threads_connected','Uptime')";
 
 
                 _logger.Debug("GetMySqlGlobalStatusAsync statement :" + cmd_str);
@@ -1323,7 +1337,7 @@ ORDER BY PROCESSLIST_TIME DESC";
                 while (await mdr.ReadAsync())
                 {
                     EventStatementSummaryByDigest eventStatementSummaryDigest = new EventStatementSummaryByDigest();
-                    eventStatementSummaryDigest.Query = mdr["schema_name"].ToString();
+                    eventStatementSummaryDigest.SchemaName = mdr["schema_name"].ToString();
                     eventStatementSummaryDigest.Query = mdr["query"].ToString();
                     eventStatementSummaryDigest.FullScan = mdr["full_scan"].ToString();
                     eventStatementSummaryDigest.ExecCount = mdr["exec_count"].ToString();
@@ -1746,8 +1760,8 @@ round(sum(index_length)/sum(data_length),2) AS index_frac
             GC.SuppressFinalize(this);
         }
         /// <summary>
-        /// Repeated calls return at once after the first. This method only sets the flag and does
-        /// not touch Connection.
+        /// Repeated calls return at once after the first. The first disposes Connection, which also
+        /// closes it.
         /// </summary>
         protected virtual void Dispose(bool isDisposing)
         {
@@ -1755,6 +1769,8 @@ round(sum(index_length)/sum(data_length),2) AS index_frac
             {
                 return;
             }
+
+            Connection?.Dispose();
 
             IsDisposed = true;
         }
