@@ -1180,7 +1180,7 @@ namespace AIAgentServer.Helpers
                     command.CommandText = "INSERT INTO APIRUN_ALERT_SETTING(`ALERT_TYPE`,`ALERT_NAME`,`ALERT_DURATION`,`ALERT_ENABLED`,`ALERT_WARNING`,`ALERT_CRITICAL`) VALUES('KERNEL', 'NET.IPV4.TCP_RMEM', 1, 0, 4096, 8388608)";
                     await command.ExecuteNonQueryAsync(); //insert apirun_alert_setting
 
-                    command.CommandText = "INSERT INTO APIRUN_ALERT_SETTING(`ALERT_TYPE`,`ALERT_NAME`,`ALERT_DURATION`,`ALERT_ENABLED`,`ALERT_WARNING`,`ALERT_CRITICAL`) VALUES('KERNEL', 'NET.IPV4.TCP_RMEM', 1, 0, 4096, 8388608)";
+                    command.CommandText = "INSERT INTO APIRUN_ALERT_SETTING(`ALERT_TYPE`,`ALERT_NAME`,`ALERT_DURATION`,`ALERT_ENABLED`,`ALERT_WARNING`,`ALERT_CRITICAL`) VALUES('KERNEL', 'NET.IPV4.TCP_WMEM', 1, 0, 4096, 8388608)";
                     await command.ExecuteNonQueryAsync(); //insert apirun_alert_setting
 
                     command.CommandText = "INSERT INTO APIRUN_ALERT_SETTING(`ALERT_TYPE`,`ALERT_NAME`,`ALERT_DURATION`,`ALERT_ENABLED`,`ALERT_WARNING`,`ALERT_CRITICAL`) VALUES('KERNEL', 'NET.IPV4.TCP_KEEPALIVE_TIME', 1, 0, 1200, 1200)";
