@@ -16,7 +16,7 @@ namespace AIAgentServer.Helpers.Filters
         {
             // Page numbers below 1 become 1; page size is taken unchanged.
             this.PageNumber = pageNumber < 1 ? 1 : pageNumber;
-            this.PageSize = pageSize > 20 ? pageSize : pageSize;
+            this.PageSize = pageSize;
         }
         public int PageNumber { get; set; } = 1;
         public int PageSize { get; set; } = 20;
