@@ -59,17 +59,13 @@ namespace AIAgentServer.Services
                         var systemService = scope.ServiceProvider.GetRequiredService<ISystemService>();
 
                         // APM 을 이용한 WAS 사용량 예측
-                        var _whatapApmUsageSummaryList = Task.Run(() =>
-                        {
-                            var result = systemService.GetRealTimeWhatapApmMonitoringListAll();
-                            return result;
-                        }).Result;
+                        var latestSummaryList = Task.Run(() => systemService.GetRealTimeWhatapApmMonitoringListAll()).Result;
 
                         // An empty fetch leaves the history untouched, and detection waits for new
                         // samples rather than scoring the stored ones again.
-                        if (_whatapApmUsageSummaryList.Count > 0)
+                        if (latestSummaryList.Count > 0)
                         {
-                            whatApApmUsageSummaryList.AddRange(_whatapApmUsageSummaryList);
+                            whatApApmUsageSummaryList.AddRange(latestSummaryList);
 
                             // Iterates over a snapshot because the history list is modified inside
                             // the loop. A project with 41 samples is visited once per sample, but
@@ -77,14 +73,14 @@ namespace AIAgentServer.Services
                             // that.
                             foreach (var item in whatApApmUsageSummaryList.ToList())
                             {
-                                var _whatApApmUsageSummaryList = whatApApmUsageSummaryList.FindAll(x => x.ProjectCode == item.ProjectCode);
+                                var projectSummaryList = whatApApmUsageSummaryList.FindAll(x => x.ProjectCode == item.ProjectCode);
 
-                                if (_whatApApmUsageSummaryList.Count > 40)
+                                if (projectSummaryList.Count > 40)
                                 {
                                     // Drops the oldest entry for this project by insertion order.
                                     // That is one per visit, so each project settles at 40
                                     // samples.
-                                    whatApApmUsageSummaryList.Remove(_whatApApmUsageSummaryList[0]);
+                                    whatApApmUsageSummaryList.Remove(projectSummaryList[0]);
                                 }
                             }
 
@@ -113,9 +109,8 @@ namespace AIAgentServer.Services
             var mlContext = new MLContext();
             StringBuilder result = new StringBuilder();
 
-            // ProjectName here holds the grouping key, which is the project code. The display name
-            // is read separately from the first sample.
-            var groupedData = whatapApmUsageList.GroupBy(x => x.ProjectCode).Select(x => new { ProjectName = x.Key, ApmUsageList = x.ToList() });
+            // Grouped by project code; the display name is read separately from the first sample.
+            var groupedData = whatapApmUsageList.GroupBy(x => x.ProjectCode).Select(x => new { ProjectCode = x.Key, ApmUsageList = x.ToList() });
 
             foreach (var group in groupedData)
             {
@@ -128,11 +123,11 @@ namespace AIAgentServer.Services
                 name = group.ApmUsageList[0].ProjectName;
 
                 if (recent.Count < 40)
-                    result.AppendLine($"[APM][{name}({group.ProjectName})] {WhatapApmDatetime}  ▷ 데이터 학습중(대상 건수 : {recent.Count})");
+                    result.AppendLine($"[APM][{name}({group.ProjectCode})] {WhatapApmDatetime}  ▷ 데이터 학습중(대상 건수 : {recent.Count})");
 
                 if (recent.Count >= 40)
                 {
-                    result.AppendLine($"[APM][{name}({group.ProjectName})] {WhatapApmDatetime}  ▷ 이상 탐지 시작");
+                    result.AppendLine($"[APM][{name}({group.ProjectCode})] {WhatapApmDatetime}  ▷ 이상 탐지 시작");
                     var last = recent.Last();
                     float cpu = (float)last.CpuUsage;
                     float rt = (float)last.Rt;
@@ -185,11 +180,11 @@ namespace AIAgentServer.Services
                     }
 
                     // EWMA 검사 (다중 메트릭)
-                    bool ewmaCpu = _ewmaDetector.Check(group.ProjectName, "CPU", cpu, out float ewmaCpuValue, out float cpuLimit, out int ewmaCpuConsec);
+                    bool ewmaCpu = _ewmaDetector.Check(group.ProjectCode, "CPU", cpu, out _, out _, out int ewmaCpuConsec);
                     // The EWMA detector is a field, so its per-project and per-metric state
                     // persists across iterations. Each call feeds it exactly one new sample per
                     // metric.
-                    bool ewmaRt = _ewmaDetector.Check(group.ProjectName, "RT", rt, out float ewmaRtValue, out float rtLimit, out int ewmaRtConsec);
+                    bool ewmaRt = _ewmaDetector.Check(group.ProjectCode, "RT", rt, out _, out _, out int ewmaRtConsec);
 
                     // 알림 레벨 판단
                     var level = DetermineAlertLevel(recentSrCnn, ewmaCpu, ewmaCpuConsec, ewmaRt, ewmaRtConsec, cpuValue: cpu, rtValue: rt);
@@ -205,7 +200,7 @@ namespace AIAgentServer.Services
                         // Korean wording aside, this is the alert text that is shown in the
                         // console, stored and posted to Slack.
                         string levelstr = level == AlertLevel.Critical ? "🔥[CRITICAL]" : "⚠️[WARN]";
-                        string msg = $"{levelstr} [{name}({group.ProjectName})] {WhatapApmDatetime}\n" + $"CPU={cpu:F1}% (EWMA c={ewmaCpuConsec}, SR={recentSrCnn})\n" + $"RT={rt:F1}ms (c={ewmaRtConsec})";
+                        string msg = $"{levelstr} [{name}({group.ProjectCode})] {WhatapApmDatetime}\n" + $"CPU={cpu:F1}% (EWMA c={ewmaCpuConsec}, SR={recentSrCnn})\n" + $"RT={rt:F1}ms (c={ewmaRtConsec})";
 
                         result.AppendLine(msg);
 
@@ -216,7 +211,7 @@ namespace AIAgentServer.Services
                         {
                             using var saveScope = serviceScopeFactory.CreateScope();
                             saveScope.ServiceProvider.GetRequiredService<IMySqldbConnect>().ProjectName = "metrictrend";
-                            var save = await saveScope.ServiceProvider.GetRequiredService<ISystemService>().SaveAlertAsync("관리자", level == AlertLevel.Critical ? "WHATAP_CRITICAL" : "WHATAP_WARN", "WHATAP_APM", name + "(" + group.ProjectName + ")", msg);
+                            await saveScope.ServiceProvider.GetRequiredService<ISystemService>().SaveAlertAsync("관리자", level == AlertLevel.Critical ? "WHATAP_CRITICAL" : "WHATAP_WARN", "WHATAP_APM", name + "(" + group.ProjectCode + ")", msg);
                         });
 
                         // Slack posting needs the configuration value to be exactly "Y". A new
