@@ -53,7 +53,7 @@ namespace AIAgentServer.Controllers
 
         [HttpGet("{id}")]
         [SwaggerOperation(Summary = "메트릭 트랜드 가이드 상세 조회", Description = "메트릭 트랜드 가이드 상세 조회")]
-        public async Task<IActionResult> GeMetricAnalyzerGuideDetail(string projectName, string id, string whatApProjectName)
+        public async Task<IActionResult> GetMetricAnalyzerGuideDetail(string projectName, string id, string whatApProjectName)
         {
             HttpContext.Items["projectName"] = projectName;
             var modelList = await _metricTrendAnalyzerService.GetByIdAsync(id,whatApProjectName);

@@ -424,12 +424,12 @@ namespace AIAgentServer.Services
         /// <summary>
         /// 간단한 Diff 생성
         /// </summary>
-        private string GenerateDiff(string original, string fixed1)
+        private string GenerateDiff(string original, string fixedCode)
         {
             // Lines are compared by position, not aligned: for "a\nb" vs "x\na\nb" all three rows
             // differ, giving "- a", "+ x", "- b", "+ a", "+ b".
             var originalLines = original.Split('\n');
-            var fixedLines = fixed1.Split('\n');
+            var fixedLines = fixedCode.Split('\n');
 
             var diff = new StringBuilder();
             var maxLines = Math.Max(originalLines.Length, fixedLines.Length);

@@ -231,7 +231,7 @@ namespace AIAgentServer.Helpers.MetricTrend
             var std = Math.Sqrt(variance);
             if (std <= 0) return anomalies;
 
-            double sHighLow = mean;  // EWMA动态均值
+            double ewmaMean = mean;  // EWMA动态均值
             double cusumPos = 0, cusumNeg = 0; // CUSUM 正负累积量
 
             for (int i = 0; i < values.Count; i++)
@@ -239,7 +239,7 @@ namespace AIAgentServer.Helpers.MetricTrend
                 var x = values[i];
 
                 // ---- 1) EWMA 快变动态均值 + 高阈值控制 ----
-                sHighLow = alpha * x + (1 - alpha) * sHighLow;
+                ewmaMean = alpha * x + (1 - alpha) * ewmaMean;
 
                 // Steady-state EWMA spread; with alpha 0.05 this is about 0.16 std, so limits are
                 // about ±0.64 std around the mean.
@@ -248,7 +248,7 @@ namespace AIAgentServer.Helpers.MetricTrend
                 var lower = mean - L * sigma;
 
                 // The limits are those of the EWMA statistic, so the smoothed mean is tested.
-                bool ewmaAnomaly = sHighLow > upper || sHighLow < lower;
+                bool ewmaAnomaly = ewmaMean > upper || ewmaMean < lower;
 
                 // ---- 2) CUSUM 检测均值漂移（渐变异常） ----
 
