@@ -2149,8 +2149,7 @@ GROUP BY SUBSTR(`apirun_jmeter_result`.`timeStamp`,
             using (MySqlCommand cmd = new MySqlCommand(statement, Connection))
             {
                 try{
-                    int count = int.Parse((await cmd.ExecuteScalarAsync())?.ToString() ?? "");
-                    return count;
+                    return int.Parse((await cmd.ExecuteScalarAsync())?.ToString() ?? "");
                 }
                 catch (MySqlException ex){
                     _logger.LogError("Count Error : " + (ex.InnerException?.Message ?? ex.Message + "\r\n" + ex.StackTrace));

@@ -175,12 +175,12 @@ namespace AIAgentServer.Repositories
 
             try
             {
-                int pgNum = filter.PageSize;
+                int pgSize = filter.PageSize;
                 // Page numbers start at 1: page 3 with size 20 gives OFFSET 40 and LIMIT 20.
                 int pgStart = (filter.PageNumber - 1) * filter.PageSize;
                 // Rows are sorted newest first inside the subquery, and the outer LIMIT and OFFSET
                 // cut the page from that order.
-                string statement = "SELECT R1.*  FROM( SELECT A.UUID As id,A.result,A.CREATED_DATE FROM APIRUN_METRIC_TREND A  WHERE 1 = 1 ORDER BY CREATED_DATE DESC) R1 LIMIT " + pgNum + " OFFSET " + pgStart;
+                string statement = "SELECT R1.*  FROM( SELECT A.UUID As id,A.result,A.CREATED_DATE FROM APIRUN_METRIC_TREND A  WHERE 1 = 1 ORDER BY CREATED_DATE DESC) R1 LIMIT " + pgSize + " OFFSET " + pgStart;
 
                 _logger.LogInformation("GetAllAsync statement : " + statement);
 
@@ -191,7 +191,7 @@ namespace AIAgentServer.Repositories
                     {
                         MetricTrendList model = new MetricTrendList();
 
-                        model.Id = row["id"].ToString(); ;
+                        model.Id = row["id"].ToString();
                         // RESULT is stored Base64-encoded, so it is decoded before it is read as
                         // JSON.
                         var responseJson = Util.DecodeMessageFromBase64(row["RESULT"].ToString());
@@ -236,8 +236,7 @@ namespace AIAgentServer.Repositories
 
                     // Only the decoded RESULT becomes the returned model; when several rows match,
                     // the first row returned is used.
-                    MetricTrendResponse model = JsonConvert.DeserializeObject<MetricTrendResponse>(responseJson);
-                    return model;
+                    return JsonConvert.DeserializeObject<MetricTrendResponse>(responseJson);
                 }
 
                 _logger.LogInformation("GetByIdAsync statement : {statement}", statement);

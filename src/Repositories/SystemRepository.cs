@@ -55,7 +55,7 @@ public class SystemRepository : ISystemRepository
     {
         if(string.IsNullOrEmpty(model.Password))
         {
-            throw new BizException(string.Format("관리자 패스워드 입력후 다시 수행하시기 바랍니다."));
+            throw new BizException("관리자 패스워드 입력후 다시 수행하시기 바랍니다.");
         }
        
         _logger.LogInformation("AdminLogin : Started");
@@ -346,11 +346,7 @@ public class SystemRepository : ISystemRepository
                         {
                             // Task.Run(...).Result blocks the calling thread until the async
                             // Whatap call finishes.
-                            var serverListHistory = Task.Run(async () =>
-                            {
-                                var data = await _whatapClient.GetServerInfo(project.ApiToken, project.ProjectCode.ToString());
-                                return data;
-                            }).Result;
+                            var serverListHistory = Task.Run(() => _whatapClient.GetServerInfo(project.ApiToken, project.ProjectCode.ToString())).Result;
 
                             if (serverListHistory != null)
                             {
@@ -361,17 +357,13 @@ public class SystemRepository : ISystemRepository
                                 _SummaryInfo.RegionName = serverListHistory.RegionName;
                                 // Count is only servers that are active and have OsStatus "ok",
                                 // while metrics below are gathered for every active server.
-                                _SummaryInfo.Count = serverListHistory.Values.Count > 0 ? int.Parse(serverListHistory.Values.Where(x => x.IsActive && x.OsStatus == "ok").Count().ToString()) : 0;
+                                _SummaryInfo.Count = serverListHistory.Values.Count > 0 ? serverListHistory.Values.Count(x => x.IsActive && x.OsStatus == "ok") : 0;
 
                                 foreach (var server in serverListHistory.Values)
                                 {
                                     if (server.IsActive && serverListHistory.Pcode == project.ProjectCode)
                                     {
-                                        var serverStats = Task.Run(async () =>
-                                        {
-                                            var datas = await _whatapClient.GetServerCpuUsageHistory(project.ApiToken, startDate, endDate, server.Oid, serverListHistory.Pcode.ToString());
-                                            return datas;
-                                        }).Result;
+                                        var serverStats = Task.Run(() => _whatapClient.GetServerCpuUsageHistory(project.ApiToken, startDate, endDate, server.Oid, serverListHistory.Pcode.ToString())).Result;
 
                                         if (serverStats != null && serverStats.servers.Count > 0)
                                         {
@@ -475,11 +467,7 @@ public class SystemRepository : ISystemRepository
                         _SummaryInfo.ProjectCode = project.ProjectCode.ToString();
                         _SummaryInfo.ProjectName = project.ProjectName;
 
-                        var spotDetail = Task.Run(async () =>
-                        {
-                            var data = await _whatapClient.GetApmSpotDetail(project!.ApiToken, project.ProjectCode.ToString());
-                            return data;
-                        }).Result;
+                        var spotDetail = Task.Run(() => _whatapClient.GetApmSpotDetail(project.ApiToken, project.ProjectCode.ToString())).Result;
 
                         if (spotDetail != null)
                         {
@@ -492,11 +480,7 @@ public class SystemRepository : ISystemRepository
                             _SummaryInfo.ExecDate = string.Format("{0:HH:mm:ss}", DateTime.Now);
                             _SummaryInfo.ApiToken = project.ApiToken;
 
-                            var xcpHistory = Task.Run(async () =>
-                            {
-                                var data = await _whatapClient.GetApmExceptionHistory(project.ApiToken, startDate, endDate, project.ProjectCode.ToString());
-                                return data;
-                            }).Result;
+                            var xcpHistory = Task.Run(() => _whatapClient.GetApmExceptionHistory(project.ApiToken, startDate, endDate, project.ProjectCode.ToString())).Result;
 
                             if (xcpHistory != null)
                             {
@@ -552,11 +536,7 @@ public class SystemRepository : ISystemRepository
                 {
                     if (project.ProjectCode.ToString() == projectCode)
                     {
-                        var xcpHistory = Task.Run(async () =>
-                        {
-                            var data = await _whatapClient.GetApmExceptionHistory(project.ApiToken, startDate, endDate, project.ProjectCode.ToString());
-                            return data;
-                        }).Result;
+                        var xcpHistory = Task.Run(() => _whatapClient.GetApmExceptionHistory(project.ApiToken, startDate, endDate, project.ProjectCode.ToString())).Result;
 
                         // An entry is added even when the history is null, so the project still
                         // appears with only its code and name.

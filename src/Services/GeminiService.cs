@@ -96,10 +96,9 @@ namespace AIAgentServer.Services
             }
 
             // JSON을 찾을 수 없으면 원본 반환
-            string result = text.Replace("```json", "").Replace("```", "").Trim();
             // Without braces, only the code fence markers are removed and the rest of the text is
             // kept.
-            return result;
+            return text.Replace("```json", "").Replace("```", "").Trim();
         }
     }
 }

@@ -72,8 +72,7 @@ namespace AIAgentServer.Services
 
             try
             {
-                string exportDir = string.Empty;
-                exportDir = Path.Combine(_webHostEnvironment.ContentRootPath, "metric-trend");
+                string exportDir = Path.Combine(_webHostEnvironment.ContentRootPath, "metric-trend");
                 Directory.CreateDirectory(exportDir);
 
                 // The "*.csv" pattern keeps the summary.json written below from being picked up as
@@ -103,9 +102,9 @@ namespace AIAgentServer.Services
                     File.WriteAllText(Path.Combine(_webHostEnvironment.ContentRootPath, "metric-trend", $"summary.json"), summaryJson);
                 }
 
-                // clean holds the raw text returned by whichever provider branch runs. It is
+                // modelAnswer holds the raw text returned by whichever provider branch runs. It is
                 // stored verbatim and then parsed into the response.
-                string clean = string.Empty;
+                string modelAnswer = string.Empty;
 
                 //Ollama 서비스 사용
                 if (_ollamaActive == "Y" && _geminiActive == "N" && _openAiActive == "N")
@@ -172,7 +171,7 @@ namespace AIAgentServer.Services
                         ";
 
                     // Ollama에 전송
-                    clean = await _ollamaService.AnalyzeAsync(prompt, CancellationToken.None);
+                    modelAnswer = await _ollamaService.AnalyzeAsync(prompt, CancellationToken.None);
                     // The stored date is local server time with day precision only, so several
                     // runs on the same day share the same createdDate value.
                     string createdDate = String.Format("{0:yyyy-MM-dd}", DateTime.Now);
@@ -180,13 +179,12 @@ namespace AIAgentServer.Services
                     // The raw model output is stored before it is deserialized. If the model
                     // returns text that is not valid JSON, the row is still saved, and the
                     // JsonConvert exception then reaches the catch block and is rethrown.
-                    await _metricTrendAnalyzerRepository.AddAsync(createdDate, summaryJson, clean);
+                    await _metricTrendAnalyzerRepository.AddAsync(createdDate, summaryJson, modelAnswer);
 
                     // Deserialization can yield null when the model returns an empty or "null"
                     // body. Callers therefore receive either a parsed response or null from this
                     // method.
-                    MetricTrendResponse modelResult = JsonConvert.DeserializeObject<MetricTrendResponse>(clean);
-                    return modelResult;
+                    return JsonConvert.DeserializeObject<MetricTrendResponse>(modelAnswer);
                 } else if (_ollamaActive == "N" && _geminiActive == "Y" && _openAiActive == "N")
                 {
                     // In this prompt and the OpenAI one, the summary JSON is appended after all
@@ -319,18 +317,17 @@ namespace AIAgentServer.Services
                                     "";" + Environment.NewLine + summaryJson;
 
                     //Gemini에 전송
-                    clean = await _geminiService.AnalyzeAsync(prompt, CancellationToken.None);
+                    modelAnswer = await _geminiService.AnalyzeAsync(prompt, CancellationToken.None);
                     // Uses the same local-date format as the other branches, so rows from
                     // different providers sort and filter alike by createdDate.
                     string createdDate = String.Format("{0:yyyy-MM-dd}", DateTime.Now);
 
 
-                    await _metricTrendAnalyzerRepository.AddAsync(createdDate, summaryJson, clean);
+                    await _metricTrendAnalyzerRepository.AddAsync(createdDate, summaryJson, modelAnswer);
 
                     // Gemini output goes through the same deserialization as the other providers,
                     // so it must match the same MetricTrendResponse schema.
-                    MetricTrendResponse modelResult = JsonConvert.DeserializeObject<MetricTrendResponse>(clean);
-                    return modelResult;
+                    return JsonConvert.DeserializeObject<MetricTrendResponse>(modelAnswer);
 
                 } else if (_ollamaActive == "N" && _geminiActive == "N" && _openAiActive == "Y") {
                     // The OpenAI prompt additionally states that weekly_averages has length 3 and
@@ -478,19 +475,18 @@ namespace AIAgentServer.Services
                                     "";" + Environment.NewLine + summaryJson;
 
                     //OpenAI에 전송
-                    clean = await _openAIService.AnalyzeAsync(prompt, CancellationToken.None);
+                    modelAnswer = await _openAIService.AnalyzeAsync(prompt, CancellationToken.None);
                     // Same date rule as the other provider branches.
                     string createdDate = String.Format("{0:yyyy-MM-dd}", DateTime.Now);
 
 
                     // As in the other branches, the row is persisted before the model text is
                     // parsed.
-                    await _metricTrendAnalyzerRepository.AddAsync(createdDate, summaryJson, clean);
+                    await _metricTrendAnalyzerRepository.AddAsync(createdDate, summaryJson, modelAnswer);
 
                     // A parse failure here is logged and rethrown by the catch block, after the
                     // raw row has already been saved.
-                    MetricTrendResponse modelResult = JsonConvert.DeserializeObject<MetricTrendResponse>(clean);
-                    return modelResult;
+                    return JsonConvert.DeserializeObject<MetricTrendResponse>(modelAnswer);
                 }
 
             } catch (Exception ex) {
@@ -513,8 +509,7 @@ namespace AIAgentServer.Services
         /// </summary>
         public async Task<bool> DeleteAsync(string id, string projectName)
         {
-            var deleted = await _metricTrendAnalyzerRepository.DeleteAsync(id, projectName);
-            return deleted;
+            return await _metricTrendAnalyzerRepository.DeleteAsync(id, projectName);
         }
 
         /// <summary>
@@ -522,8 +517,7 @@ namespace AIAgentServer.Services
         /// </summary>
         public async Task<List<MetricTrendList>> GetAllAsync(PaginationFilter filter)
         {
-            List<MetricTrendList> metricTrendList = await _metricTrendAnalyzerRepository.GetAllAsync(filter);
-            return metricTrendList;
+            return await _metricTrendAnalyzerRepository.GetAllAsync(filter);
         }
 
         /// <summary>
@@ -532,8 +526,7 @@ namespace AIAgentServer.Services
         /// </summary>
         public async Task<MetricTrendResponse> GetByIdAsync(string id, string projectName)
         {
-            MetricTrendResponse metricTrendList = await _metricTrendAnalyzerRepository.GetByIdAsync(id, projectName);
-            return metricTrendList;
+            return await _metricTrendAnalyzerRepository.GetByIdAsync(id, projectName);
 
         }
 
@@ -543,8 +536,7 @@ namespace AIAgentServer.Services
         /// </summary>
         public async Task<int> GetCountAsync()
         {
-            int count = await _metricTrendAnalyzerRepository.GetCountAsync();
-            return count;
+            return await _metricTrendAnalyzerRepository.GetCountAsync();
         }
 
     }

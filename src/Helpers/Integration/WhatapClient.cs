@@ -182,8 +182,7 @@ namespace AIAgentServer.Helpers.Integration
                             // comma removed. For the line  "values": 12, this gives " 12", keeping
                             // the leading space because Trim only strips quotes. A value
                             // containing a colon would be cut short.
-                            var itemValueRemoved = item.Split(':')[1].Trim('\"').TrimEnd(',');
-                            return itemValueRemoved;
+                            return item.Split(':')[1].Trim('\"').TrimEnd(',');
                         }
                     }
                 }
@@ -229,8 +228,7 @@ namespace AIAgentServer.Helpers.Integration
                     {
                         if (item.Contains("values"))
                         {
-                            var itemValueRemoved = item.Split(':')[1].Trim('\"').TrimEnd(',');
-                            return itemValueRemoved;
+                            return item.Split(':')[1].Trim('\"').TrimEnd(',');
                         }
                     }
                 }
