@@ -142,7 +142,7 @@ namespace AIAgentServer.Helpers
                 // The registry row is matched on the same dbName used as the schema name. The two
                 // must stay identical for the row to be removed.
                 command.Parameters.AddWithValue("@projectName", dbName);
-                _logger.LogInformation("DeleteProjectAsync statement1 : {commandText}", command.CommandText);
+                _logger.LogInformation("DropSchema statement : {commandText}", command.CommandText);
                 await command.ExecuteNonQueryAsync();
 
                 await myTrans.CommitAsync();
@@ -1962,7 +1962,7 @@ GROUP BY SUBSTR(`apirun_jmeter_result`.`timeStamp`,
 
 
             }catch (MySqlException ex){
-                _logger.LogError("GetProjectList Error : " + (ex.InnerException?.Message ?? ex.Message + "\r\n" + ex.StackTrace));
+                _logger.LogError("GetCustomerList Error : " + (ex.InnerException?.Message ?? ex.Message + "\r\n" + ex.StackTrace));
                 throw;
             }finally{
                 await CloseConnection();

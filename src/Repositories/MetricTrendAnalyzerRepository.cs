@@ -100,7 +100,7 @@ namespace AIAgentServer.Repositories
                 if (recordCount > 0)
                 {
                     statement = "DELETE FROM APIRUN_METRIC_TREND WHERE UUID = '" + Escape(id) + "' AND PJT_NAME = '" + Escape(projectNameList) + "'";
-                    _logger.LogInformation("StoreExceptionKnowledgeAsync statement : " + statement);
+                    _logger.LogInformation("AddAsync statement : " + statement);
 
                     await _dbContext.NonQueryAsync(statement);
                 }
@@ -113,7 +113,7 @@ namespace AIAgentServer.Repositories
                              "'" + Util.EncodeMessageToBase64(jsonText) + "'" + "," +
                              "'" + string.Format("{0:yyyy-MM-dd HH:mm:ss}", DateTime.Now) + "'" + ")";
 
-                _logger.LogInformation("StoreExceptionKnowledgeAsync statement : " + statement);
+                _logger.LogInformation("AddAsync statement : " + statement);
 
                 await _dbContext.NonQueryAsync(statement);
 
@@ -243,11 +243,11 @@ namespace AIAgentServer.Repositories
             }
             catch (Exception ex)
             {
-                _logger.LogError("RetrieveTestInfo Error : " + (ex.InnerException?.Message ?? ex.Message + "\r\n" + ex.StackTrace));
+                _logger.LogError("GetByIdAsync Error : " + (ex.InnerException?.Message ?? ex.Message + "\r\n" + ex.StackTrace));
                 throw;
             }
 
-            _logger.LogInformation("RetrieveTestInfo : Ended");
+            _logger.LogInformation("GetByIdAsync : Ended");
 
             // No matching row gives null rather than an exception.
             return null;

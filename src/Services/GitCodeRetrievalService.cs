@@ -5,8 +5,6 @@ using System.Text.Json;
 
 namespace AIAgentServer.Services
 {
-    
-    // Services/GitCodeRetrievalService.cs
     public class GitCodeRetrievalService
     {
         private readonly HttpClient _httpClient;

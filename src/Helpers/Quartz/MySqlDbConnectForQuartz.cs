@@ -1695,12 +1695,12 @@ ORDER BY `Total_Wait_Time` DESC LIMIT 10";
             }
         }
         /// <summary>
-        /// GetDBUsageStatisitcs
+        /// GetDBUsageStatistics
         /// </summary>
-        public async Task<List<DBUsageStatistics>> GetDBUsageStatisitcs()
+        public async Task<List<DBUsageStatistics>> GetDBUsageStatistics()
         {
 
-            _logger.Debug("GetDBUsageStatisitcs : Started");
+            _logger.Debug("GetDBUsageStatistics : Started");
 
             List<DBUsageStatistics> dBUsageStatisticsList = new List<DBUsageStatistics>();
 
@@ -1722,7 +1722,7 @@ round(sum(index_length)/sum(data_length),2) AS index_frac
   FROM information_schema.TABLES    
   GROUP BY engine ";
 
-                _logger.Debug("GetGlobalWaitEventStatistics statement :" + command.CommandText);
+                _logger.Debug("GetDBUsageStatistics statement :" + command.CommandText);
 
                 using var mdr = await command.ExecuteReaderAsync();
                 while (await mdr.ReadAsync())
@@ -1739,13 +1739,13 @@ round(sum(index_length)/sum(data_length),2) AS index_frac
                 }
                 await mdr.CloseAsync();
 
-                _logger.Debug("GetDBUsageStatisitcs : Ended");
+                _logger.Debug("GetDBUsageStatistics : Ended");
                 return dBUsageStatisticsList;
 
             }
             catch (MySqlException ex)
             {
-                _logger.Error("GetDBUsageStatisitcs Error : " + (ex.InnerException?.Message ?? ex.Message + "\r\n" + ex.StackTrace));
+                _logger.Error("GetDBUsageStatistics Error : " + (ex.InnerException?.Message ?? ex.Message + "\r\n" + ex.StackTrace));
                 throw;
             }
             finally
