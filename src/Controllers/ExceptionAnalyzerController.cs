@@ -65,9 +65,9 @@ namespace AIAgentServer.Controllers
                 var validFilter = new PaginationFilter(paginationFilter.PageNumber, paginationFilter.PageSize);
                 var guides = await _searchService.GetAllExceptionGuidesAsync(validFilter, searchCriteria);
                 var totalRecords = await _searchService.CountExceptionGuidesAsync(searchCriteria);
-                var pagedReponse = PaginationHelper.CreatePagedReponse<ExceptionGuide>(guides, validFilter, totalRecords, _uriService, route);
+                var pagedResponse = PaginationHelper.CreatePagedResponse<ExceptionGuide>(guides, validFilter, totalRecords, _uriService, route);
 
-                return Ok(pagedReponse);
+                return Ok(pagedResponse);
             }
             catch (Exception ex)
             {

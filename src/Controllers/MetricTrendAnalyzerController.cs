@@ -47,8 +47,8 @@ namespace AIAgentServer.Controllers
 
             var modelList = await _metricTrendAnalyzerService.GetAllAsync(validFilter );
             var modelListCount = await _metricTrendAnalyzerService.GetCountAsync();
-            var pagedReponse = PaginationHelper.CreatePagedReponse<MetricTrendList>(modelList, validFilter, modelListCount, uriService, route);
-            return Ok(pagedReponse);
+            var pagedResponse = PaginationHelper.CreatePagedResponse<MetricTrendList>(modelList, validFilter, modelListCount, uriService, route);
+            return Ok(pagedResponse);
         }
 
         [HttpGet("{id}")]

@@ -6,7 +6,7 @@ namespace AIAgentServer.Helpers
 {
     public static class PaginationHelper
     {
-        public static PagedResponse<List<T>> CreatePagedReponse<T>(List<T> pagedData, PaginationFilter validFilter, int totalRecords, IUriService uriService, string route)
+        public static PagedResponse<List<T>> CreatePagedResponse<T>(List<T> pagedData, PaginationFilter validFilter, int totalRecords, IUriService uriService, string route)
         {
             var response = new PagedResponse<List<T>>(pagedData, validFilter.PageNumber, validFilter.PageSize);
             var totalPages = (int)Math.Ceiling((double)totalRecords / validFilter.PageSize);
